@@ -1,0 +1,13 @@
+namespace ZalleTo
+{
+	/// <summary>
+	/// Negative values are failure kinds; zero is NotSet, the default.
+	/// </summary>
+	public enum ResponseStatuses {
+		NotSet = 0,
+		Unauthorized = -2,
+		Failure = -1,
+		Success = 1,
+		Custom = 2
+	}
+}

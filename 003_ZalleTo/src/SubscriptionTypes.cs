@@ -1,0 +1,12 @@
+namespace ZalleTo {
+/// <summary>
+/// Tutoring plans are separate values, not a flag on Monthly or Yearly.
+/// </summary>
+public enum SubscriptionTypes {
+NotSet = 0,
+Monthly = 1,
+Yearly = 2,
+MonthlyTutoring = 3,
+YearlyTutoring = 4
+}
+}

@@ -1,0 +1,102 @@
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Support.V4.Content;
+using Android.Util;
+using Android.Support.V7.View;
+using Android.Support.V7.Widget;
+
+using Xamarin.Forms.Platform.Android.AppCompat;
+using Xamarin.Forms.Platform.Android;
+
+namespace ZalleTo.Droid
+{
+    /// <summary>
+    /// Button renderer that draws a single glyph from a custom icon font on top of the normal
+    /// button.
+    /// </summary>
+    public class IconButtonRenderer : Xamarin.Forms.Platform.Android.AppCompat.ButtonRenderer
+    {
+        /// <summary>
+        /// The typeface is loaded once and shared by all instances; if loading fails it stays null
+        /// and the default font is used.
+        /// </summary>
+        public static Typeface SyvilinOne;
+        private IconButton Button;
+        private Paint iconPaint;
+
+        public IconButtonRenderer() : base()
+        {
+            Init();
+        }
+
+        public IconButtonRenderer(ContextCompat context)
+        {
+            Init();
+        }
+
+        private void Init()
+        {
+            SetWillNotDraw(false);
+            SetBackgroundColor(global::Android.Graphics.Color.Transparent);
+            if (SyvilinOne == null)
+            {
+                try
+                {
+                    SyvilinOne = Typeface.CreateFromAsset(Context.Assets, "css/fonts/Syvilin.otf");
+                }
+                catch (Exception _e)
+                {
+                    System.Console.WriteLine("Could not get typeface: " + _e.Message);
+                }
+            }
+        }
+
+        protected override global::Android.Support.V7.Widget.AppCompatButton CreateNativeControl()
+        {
+            // The wrapper applies ButtonStyle as a theme as well as a default style.
+            var ctw = new ContextThemeWrapper(Context, Resource.Style.ButtonStyle);
+            return new AppCompatButton(ctw, null, Resource.Style.ButtonStyle);
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e)
+        {
+            base.OnElementChanged(e);
+
+            // Hooked before the null check and added again on each element change, so handlers can
+            // pile up.
+            Element.PropertyChanged += (_s, _e) => {
+                Invalidate();
+            };
+
+            if (e.NewElement == null)
+            {
+                return;
+            }
+
+            Button = (e.NewElement as IconButton);
+
+            var pixels = LayoutHelper.ConvertDpToPixels(50.0f);
+
+            ///set up the paint used to draw the icon, including typeface, color and size
+            iconPaint = new Paint(PaintFlags.AntiAlias);
+            iconPaint.SetStyle(Paint.Style.Fill);
+            iconPaint.Color = new Color(ContextCompat.GetColor(Context, Resource.Color.icon_button_color));
+            iconPaint.SetTypeface(IconButtonRenderer.SyvilinOne);
+            // The glyph is 90% of a 50dp box; at density 2.0, 100px gives 90px text.
+            iconPaint.TextSize = pixels * 0.9f;
+        }
+
+        protected override void OnDraw(Canvas canvas)
+        {
+            base.OnDraw(canvas);
+            var pixels = LayoutHelper.ConvertDpToPixels(50.0f);
+            // The baseline sits at 80% of the box height with 5% left inset, e.g. x=5px, y=80px at
+            // 100px.
+            var paddingX = pixels * 0.05f;
+            var paddingY = pixels * 0.8f;
+
+            canvas.DrawText(Context.GetString(Resource.String.icon_graph), paddingX, paddingY, iconPaint);
+        }
+    }
+}
