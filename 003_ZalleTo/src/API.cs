@@ -1,4 +1,3 @@
-using Plugin.Connectivity;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -853,16 +852,16 @@ namespace ZalleTo
             });
         }
 
-        public static GetCreditInfoForUserResponse GetCreditsForUser(getCreditsForUserRequest data)
+        public static getCreditsForUserResponse GetCreditsForUser(getCreditsForUserRequest data)
         {
-            var res = new GetCreditInfoForUserResponse();
+            var res = new getCreditsForUserResponse();
             var userState = UserStateDTO.getLocal();
             try
             {
                 var apiClient = new ApiClient(ApiClient.Service.ApiUser, ApiClient.Endpoint.GetCreditsForUser, data, retryonfail:false);
                 var result = apiClient.Invoke();
 
-                res = JsonConvert.DeserializeObject<GetCreditInfoForUserResponse>(result);
+                res = JsonConvert.DeserializeObject<getCreditsForUserResponse>(result);
             }
             catch (Exception ex)
             {

@@ -8,6 +8,13 @@ using Newtonsoft.Json;
 public enum APIResultCode {
 Success = 0,
 Failure = 1,
-Error = 2
+Error = 2,
+NetworkError = 3,
+// The names the Android screens use
+SUCCESS = Success,
+success = Success,
+ERROR = Error,
+error = Error,
+NO_CONNECTION = NetworkError
 }
 }

@@ -186,6 +186,8 @@ namespace ZalleTo
             public static readonly string AddAppInviteReceiptRequest = "addAppInviteReceipt";
             public static readonly string GetCreditsForUser = "getCreditInfoForUser/";
             public static readonly string UpdateAnonymousSubscriber = "updateAnonymousSubscriberRevisedRequest";
+            public static readonly string SaveProblem = "saveProblem/";
+            public static readonly string GetProblem = "getProblem/";
 
             public static readonly string Log = "AppsLog";
         }
@@ -209,14 +211,17 @@ namespace ZalleTo
         private StringContent Payload { get; set; }
         private StreamContent PayloadStream { get; set; }
         private string RequestUri { get; set; }
+        private bool RetryOnFail { get; set; }
 
-        public ApiClient(Service service, string uri)
+        public ApiClient(Service service, string uri, bool retryonfail = true)
         {
+            RetryOnFail = retryonfail;
             Method = "GET";
             Init(service, uri);
         }
-        public ApiClient(Service service, string uri, object postData, bool useMicrosoftDate = false)
+        public ApiClient(Service service, string uri, object postData, bool useMicrosoftDate = false, bool retryonfail = true)
         {
+            RetryOnFail = retryonfail;
             var settings = new JsonSerializerSettings();
             if (useMicrosoftDate)
             {
@@ -241,8 +246,9 @@ namespace ZalleTo
             Init(service, uri);
         }
 
-        public ApiClient(Service service, string uri, MemoryStream streamData, string filename)
+        public ApiClient(Service service, string uri, MemoryStream streamData, string filename = "", bool retryonfail = true)
         {
+            RetryOnFail = retryonfail;
             PayloadStream = new StreamContent(streamData);
             PayloadStream.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
             PayloadStream.Headers.Add("name", filename);
@@ -436,6 +442,11 @@ namespace ZalleTo
             }
             catch (Exception e)
             {
+                // A call made with retryonfail is sent once more before the failure goes up.
+                if (RetryOnFail && retry == 0)
+                {
+                    return Invoke(authorize, retry + 1);
+                }
                 throw e;
 
             }
@@ -452,7 +463,7 @@ namespace ZalleTo
         /// Maps a service to its base URL for the configured host; Service.Chat has no case, and an
         /// unmatched host or service yields "".
         /// </summary>
-        private static string GetBaseUrl(Service service)
+        internal static string GetBaseUrl(Service service)
         {
             string baseUrl = "";
 
@@ -883,7 +894,13 @@ namespace ZalleTo
             DataLegacy,
             Auth,
             Web,
-            Chat
+            Chat,
+            // The names the Android screens use
+            Api = ApiUser,
+            Syvilin = ApiUser,
+            subscriptions = ApiUser,
+            FacebookGraph = Web,
+            Mwscript = Web
         }
         
         /// <summary>

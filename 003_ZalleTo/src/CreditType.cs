@@ -5,6 +5,7 @@ namespace ZalleTo {
 public enum CreditType {
 Unknown = 0,
 Tutoring = 1,
-StepByStep = 2
+StepByStep = 2,
+Steps = StepByStep
 }
 }

@@ -15,6 +15,7 @@ InvalidSharedSecret = 21004,
 ServerUnavailable = 21005,
 SubscriptionExpired = 21006,
 TestEnvironment = 21007,
-ProdEnvironment = 21008
+ProdEnvironment = 21008,
+Success = Valid
 }
 }

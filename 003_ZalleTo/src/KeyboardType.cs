@@ -4,6 +4,9 @@ namespace ZalleTo {
 /// </summary>
 public enum KeyboardType {
 	QWERTY,
-	MATH
+	MATH,
+	None,
+	Qwerty = QWERTY,
+	Small = MATH
 }
 }

@@ -186,11 +186,11 @@ namespace ZalleTo
         }
     }
     
-    public class GetCreditInfoForUserResponse : BaseResponse
+    public class getCreditsForUserResponse : BaseResponse
     {
         public int Credits { get; set; }
         
-        public GetCreditInfoForUserResponse() : base()
+        public getCreditsForUserResponse() : base()
         {
             
         }

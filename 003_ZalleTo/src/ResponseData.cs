@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 namespace ZalleTo
 {
     // base class
-    public class ResponseData
+    public class BaseResponse
     {
         /// <summary>
         /// Every endpoint response shares these fields; callers branch on status before reading the
@@ -17,12 +17,12 @@ namespace ZalleTo
         public Exception exception { get; set; }
     }
 
-    public class anonymousUserResponseData : ResponseData
+    public class AnonymousUserResponse : BaseResponse
     {
         public string AnonUserId { get; set; }
     }
 
-    public class topicsResponseData : ResponseData
+    public class topicsResponseData : BaseResponse
     {
         public string[] topics { get; set; }
         /// <summary>
@@ -35,7 +35,7 @@ namespace ZalleTo
 
     }
 
-    public class topicsTieredResponseData : ResponseData
+    public class topicsTieredResponseData : BaseResponse
     {
         public string[][] topics { get; set; }
         public topicsTieredResponseData()
@@ -47,14 +47,14 @@ namespace ZalleTo
     }
 
     /// <summary>
-    /// userResponseData - generic response class for endpoints returning an
+    /// UserResponse - generic response class for endpoints returning an
     /// authenticated user.
     /// </summary>
-    public class userResponseData : ResponseData
+    public class UserResponse : BaseResponse
     {
         public SyvilinUserDTO user { get; set; }
         public string token { get; set; }  // with some responses it's sent
-        public userResponseData()
+        public UserResponse()
         {
             user = new SyvilinUserDTO();
         }
@@ -64,17 +64,17 @@ namespace ZalleTo
     /// userStateResponsedData - for getting/saving the UserState DTO which
     /// is stored on the phone and/or saved via API
     /// </summary>
-    public class userStateResponseData : ResponseData
+    public class UserStateResponse : BaseResponse
     {
         public UserStateDTO userState { get; set; }
 
-        public userStateResponseData()
+        public UserStateResponse()
         {
             userState = new UserStateDTO();
         }
     }
 
-    public class refreshSubscriptionResponseData : ResponseData
+    public class refreshSubscriptionResponseData : BaseResponse
     {
         public SubscriptionSources SubscriptionSource { get; set; }
         public SubscriptionTypes SubscriptionType { get; set; }
@@ -82,7 +82,7 @@ namespace ZalleTo
         public DateTime SubscriptionEndDate { get; set; }
     }
 
-    public class solutionResponseData : ResponseData
+    public class solutionResponseData : BaseResponse
     {
         public SolutionDTO solution { get; set; }
 
@@ -92,7 +92,7 @@ namespace ZalleTo
         }
     }
 
-    public class solutionsResponseData : ResponseData
+    public class solutionsResponseData : BaseResponse
     {
         public Collection<SolutionDTO> solutions { get; set; }
 
@@ -103,10 +103,10 @@ namespace ZalleTo
     }
 
     /// <summary>
-    /// Inherits user and token from userResponseData and adds a solutions list of chat history
+    /// Inherits user and token from UserResponse and adds a solutions list of chat history
     /// entries.
     /// </summary>
-    public class historyResponseData : userResponseData
+    public class historyResponseData : UserResponse
     {
         public Collection<chatHistoryDTO> solutions { get; set; }
 
@@ -117,7 +117,7 @@ namespace ZalleTo
     }
 
 
-    public class problemResponseData : ResponseData
+    public class problemResponseData : BaseResponse
     {
         public SyvilinProblem problem { get; set; }
 
@@ -131,7 +131,7 @@ namespace ZalleTo
         }
     }
 
-    public class problemsResponseData : ResponseData
+    public class problemsResponseData : BaseResponse
     {
         public Collection<SyvilinProblem> problems { get; set; }
 
@@ -141,12 +141,12 @@ namespace ZalleTo
         }
     }
 
-    public class glossaryResponseData : ResponseData
+    public class glossaryResponseData : BaseResponse
     {
         public string definition { get; set; }
     }
 
-    public class generateExampleResponseData : ResponseData
+    public class generateExampleResponseData : BaseResponse
     {
         public string inputtext { get; set; }
         public string mathml { get; set; }
@@ -158,7 +158,7 @@ namespace ZalleTo
     /// <summary>
     /// getAllExamplesResponseData - example nodes for the front-end Examples page.
     /// </summary>
-    public class getAllExamplesResponseData : ResponseData
+    public class getAllExamplesResponseData : BaseResponse
     {
         public List<ExampleNode> nodes { get; set; }
 
@@ -179,7 +179,7 @@ namespace ZalleTo
     /// <summary>
     /// expandExampleNodeResponseData (pass back a list of string arrays)
     /// </summary>
-    public class expandExampleNodeResponseData : ResponseData
+    public class expandExampleNodeResponseData : BaseResponse
     {
         public List<String[]> nodes { get; set; }
 
@@ -192,7 +192,7 @@ namespace ZalleTo
     /// <summary>
     /// solutionOCRResponseData
     /// </summary>
-    public class solutionOCRResponseData : ResponseData
+    public class solutionOCRResponseData : BaseResponse
     {
         public SyvilinSolutionOCRDTO solutionocr { get; set; }
 
@@ -202,7 +202,7 @@ namespace ZalleTo
         }
     }
 
-    public class countResponseData : ResponseData
+    public class countResponseData : BaseResponse
     {
         public int count { get; set; }
     }
@@ -211,7 +211,7 @@ namespace ZalleTo
     /// receiptResponseData - for passing along the end date returned
     /// by receipt validation.
     /// </summary>
-    public class receiptResponseData : ResponseData
+    public class receiptResponseData : BaseResponse
     {
         public string enddate { get; set; }
     }

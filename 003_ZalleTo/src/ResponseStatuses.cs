@@ -8,6 +8,8 @@ namespace ZalleTo
 		Unauthorized = -2,
 		Failure = -1,
 		Success = 1,
-		Custom = 2
+		Custom = 2,
+		Ok = Success,
+		Error = Failure
 	}
 }

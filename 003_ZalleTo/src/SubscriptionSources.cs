@@ -8,6 +8,13 @@ Recurly = 1,
 GooglePlay = 2,
 iTunes = 3,
 Amazon = 4,
-ASecureCart = 5
+ASecureCart = 5,
+Syvilin = 6,
+SearchPartner = 7,
+Admin = 8,
+// The store names the Android screens use
+Android = GooglePlay,
+iOS = iTunes,
+Web = Recurly
 	}
 }

@@ -9,6 +9,8 @@ Paused = 2,
 Cancelled = 3,
 Expired = 4,
 NonVerified = 5,
-PausePending = 6
+PausePending = 6,
+Inactive = 7,
+Revoked = 8
 }
 }

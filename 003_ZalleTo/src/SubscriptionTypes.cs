@@ -7,6 +7,14 @@ NotSet = 0,
 Monthly = 1,
 Yearly = 2,
 MonthlyTutoring = 3,
-YearlyTutoring = 4
+YearlyTutoring = 4,
+MWTFree = 5,
+MWTRegular = 6,
+MWTTrial = 7,
+// The names the Android screens use
+None = NotSet,
+MonthlySubscription = Monthly,
+Annual = Yearly,
+AnnualTutoring = YearlyTutoring
 }
 }

@@ -16,6 +16,10 @@ Tutor = 32,
 TutorInTraining = 64,
 SuperUserTool = 128,
 Teacher = 256,
-Student = 512
+Student = 512,
+Free = 1024,
+Paid = 2048,
+Parent = 4096,
+Premium = 8192
 	}
 }

@@ -5,6 +5,8 @@ namespace ZalleTo {
 	public enum WebViewType {
 		NotSet,
 		Viewport,
-		Graph
+		Graph,
+		Chat,
+		Editor
 }
 }
