@@ -9,20 +9,6 @@ namespace Syvilin
 {
     public partial class clsFprint
     {
-        public float X;
-        public float Y;
-        public MWFont Font;
-        private float SaveRootBottomY;
-        public float saveBottomY;
-        private float bottomY;
-        private float SaveRootTopY;
-        private MWGraphics gr;
-        private MWSolidBrush whichBrush;
-        public bool InLimit;
-        public bool InSummation;
-        public bool FixedWidth;
-        private int LowestY;
-        private ArrayList AllObjects;
 
         private void fLoadDrawString(string getString)
         {

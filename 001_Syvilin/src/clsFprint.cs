@@ -134,7 +134,7 @@ namespace Syvilin
 					// Otherwise output starts at Y itself.
 					if (autoSpace == true && (saveBottomY != 0)) spaceLine(getString);
 					saveBottomY = Y;
-					fControl(getString);
+					fControl(getString, true);
 				} catch(Exception e)
 				{
 				}
