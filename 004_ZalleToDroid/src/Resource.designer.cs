@@ -1553,12 +1553,1425 @@ namespace ZalleTo.Droid {
             // aapt resource value: 0x7f0f0202
             public const int yes = 2131689986;
             
+
+            // added with the app's resources (Resources/values/strings.xml)
+
+            // aapt resource value: 0x7f0f0203
+            public const int about = 2131689987;
+
+            // aapt resource value: 0x7f0f0204
+            public const int access_label = 2131689988;
+
+            // aapt resource value: 0x7f0f0205
+            public const int AccessAnywhere = 2131689989;
+
+            // aapt resource value: 0x7f0f0206
+            public const int AccessAnywhereMessage = 2131689990;
+
+            // aapt resource value: 0x7f0f0207
+            public const int account = 2131689991;
+
+            // aapt resource value: 0x7f0f0208
+            public const int Account = 2131689992;
+
+            // aapt resource value: 0x7f0f0209
+            public const int AccountCreationSuccessful = 2131689993;
+
+            // aapt resource value: 0x7f0f020a
+            public const int AccountRegisteredSuccessfully = 2131689994;
+
+            // aapt resource value: 0x7f0f020b
+            public const int advertisement_problem = 2131689995;
+
+            // aapt resource value: 0x7f0f020c
+            public const int AlreadyHaveAccount = 2131689996;
+
+            // aapt resource value: 0x7f0f020d
+            public const int AlreadyUpgraded = 2131689997;
+
+            // aapt resource value: 0x7f0f020e
+            public const int AppName = 2131689998;
+
+            // aapt resource value: 0x7f0f020f
+            public const int backend_error = 2131689999;
+
+            // aapt resource value: 0x7f0f0210
+            public const int bstar = 2131690000;
+
+            // aapt resource value: 0x7f0f0211
+            public const int button_7 = 2131690001;
+
+            // aapt resource value: 0x7f0f0212
+            public const int button_8 = 2131690002;
+
+            // aapt resource value: 0x7f0f0213
+            public const int button_9 = 2131690003;
+
+            // aapt resource value: 0x7f0f0214
+            public const int button_cancel = 2131690004;
+
+            // aapt resource value: 0x7f0f0215
+            public const int button_ok = 2131690005;
+
+            // aapt resource value: 0x7f0f0216
+            public const int camera_torch = 2131690006;
+
+            // aapt resource value: 0x7f0f0217
+            public const int camera_torch_on = 2131690007;
+
+            // aapt resource value: 0x7f0f0218
+            public const int CameraStreamsAccessFailed = 2131690008;
+
+            // aapt resource value: 0x7f0f0219
+            public const int CameraStreamsFormatUnsupported = 2131690009;
+
+            // aapt resource value: 0x7f0f021a
+            public const int CameraStreamsReadFlap = 2131690010;
+
+            // aapt resource value: 0x7f0f021b
+            public const int CameraStreamsUnexpected = 2131690011;
+
+            // aapt resource value: 0x7f0f021c
+            public const int CameraTextFlashOff = 2131690012;
+
+            // aapt resource value: 0x7f0f021d
+            public const int CameraTextFlashOn = 2131690013;
+
+            // aapt resource value: 0x7f0f021e
+            public const int cancel_button_text = 2131690014;
+
+            // aapt resource value: 0x7f0f021f
+            public const int chat_history = 2131690015;
+
+            // aapt resource value: 0x7f0f0220
+            public const int checkBackSoon = 2131690016;
+
+            // aapt resource value: 0x7f0f0221
+            public const int clear_history = 2131690017;
+
+            // aapt resource value: 0x7f0f0222
+            public const int clear_history_prompt = 2131690018;
+
+            // aapt resource value: 0x7f0f0223
+            public const int closeDrawerContentDescRes = 2131690019;
+
+            // aapt resource value: 0x7f0f0224
+            public const int content_capture = 2131690020;
+
+            // aapt resource value: 0x7f0f0225
+            public const int could_not_identify_math = 2131690021;
+
+            // aapt resource value: 0x7f0f0226
+            public const int could_not_read = 2131690022;
+
+            // aapt resource value: 0x7f0f0227
+            public const int CreateAnAccount = 2131690023;
+
+            // aapt resource value: 0x7f0f0228
+            public const int dismiss = 2131690024;
+
+            // aapt resource value: 0x7f0f0229
+            public const int DismissButton = 2131690025;
+
+            // aapt resource value: 0x7f0f022a
+            public const int dontSeeMyTopic = 2131690026;
+
+            // aapt resource value: 0x7f0f022b
+            public const int EducatorActivationErrorHub = 2131690027;
+
+            // aapt resource value: 0x7f0f022c
+            public const int email = 2131690028;
+
+            // aapt resource value: 0x7f0f022d
+            public const int error_10 = 2131690029;
+
+            // aapt resource value: 0x7f0f022e
+            public const int error_upgrade_account_type_hs = 2131690030;
+
+            // aapt resource value: 0x7f0f022f
+            public const int error_upgrade_account_type_lms = 2131690031;
+
+            // aapt resource value: 0x7f0f0230
+            public const int error_upgrade_language_unsupported = 2131690032;
+
+            // aapt resource value: 0x7f0f0231
+            public const int error_upgrade_open = 2131690033;
+
+            // aapt resource value: 0x7f0f0232
+            public const int ErrorFailedToSignIn = 2131690034;
+
+            // aapt resource value: 0x7f0f0233
+            public const int ErrorGoogleSignInFailed = 2131690035;
+
+            // aapt resource value: 0x7f0f0234
+            public const int ErrorNoTranslatedTopics = 2131690036;
+
+            // aapt resource value: 0x7f0f0235
+            public const int examples_of = 2131690037;
+
+            // aapt resource value: 0x7f0f0236
+            public const int expandTopicList = 2131690038;
+
+            // aapt resource value: 0x7f0f0237
+            public const int FacebookEmailError = 2131690039;
+
+            // aapt resource value: 0x7f0f0238
+            public const int FacebookError = 2131690040;
+
+            // aapt resource value: 0x7f0f0239
+            public const int FailedToConnect = 2131690041;
+
+            // aapt resource value: 0x7f0f023a
+            public const int game_problem = 2131690042;
+
+            // aapt resource value: 0x7f0f023b
+            public const int GENERIC_ERROR_MESSAGE = 2131690043;
+
+            // aapt resource value: 0x7f0f023c
+            public const int GoogleConnectionError = 2131690044;
+
+            // aapt resource value: 0x7f0f023d
+            public const int GoogleError = 2131690045;
+
+            // aapt resource value: 0x7f0f023e
+            public const int help = 2131690046;
+
+            // aapt resource value: 0x7f0f023f
+            public const int IAPPing_AlreadySubscribed = 2131690047;
+
+            // aapt resource value: 0x7f0f0240
+            public const int IAPPing_Canceled = 2131690048;
+
+            // aapt resource value: 0x7f0f0241
+            public const int IAPPing_DeveloperError = 2131690049;
+
+            // aapt resource value: 0x7f0f0242
+            public const int IAPPing_ItemUnavailable = 2131690050;
+
+            // aapt resource value: 0x7f0f0243
+            public const int IAPPing_NoItemToRedeem = 2131690051;
+
+            // aapt resource value: 0x7f0f0244
+            public const int IAPPing_NoMarketFound = 2131690052;
+
+            // aapt resource value: 0x7f0f0245
+            public const int IAPPing_PaymentFailed = 2131690053;
+
+            // aapt resource value: 0x7f0f0246
+            public const int IAPPing_PaymentInvalid = 2131690054;
+
+            // aapt resource value: 0x7f0f0247
+            public const int IAPPing_Unavailable = 2131690055;
+
+            // aapt resource value: 0x7f0f0248
+            public const int icon_graph = 2131690056;
+
+            // aapt resource value: 0x7f0f0249
+            public const int invalid_line_graph = 2131690057;
+
+            // aapt resource value: 0x7f0f024a
+            public const int just_now_email_updated = 2131690058;
+
+            // aapt resource value: 0x7f0f024b
+            public const int just_now_logged_in = 2131690059;
+
+            // aapt resource value: 0x7f0f024c
+            public const int just_now_logged_out = 2131690060;
+
+            // aapt resource value: 0x7f0f024d
+            public const int just_now_password_updated = 2131690061;
+
+            // aapt resource value: 0x7f0f024e
+            public const int label_11 = 2131690062;
+
+            // aapt resource value: 0x7f0f024f
+            public const int label_12 = 2131690063;
+
+            // aapt resource value: 0x7f0f0250
+            public const int label_13 = 2131690064;
+
+            // aapt resource value: 0x7f0f0251
+            public const int label_22 = 2131690065;
+
+            // aapt resource value: 0x7f0f0252
+            public const int label_24 = 2131690066;
+
+            // aapt resource value: 0x7f0f0253
+            public const int label_25 = 2131690067;
+
+            // aapt resource value: 0x7f0f0254
+            public const int label_7 = 2131690068;
+
+            // aapt resource value: 0x7f0f0255
+            public const int LetsGetYouSetUp = 2131690069;
+
+            // aapt resource value: 0x7f0f0256
+            public const int Login = 2131690070;
+
+            // aapt resource value: 0x7f0f0257
+            public const int LookingForYourAccount = 2131690071;
+
+            // aapt resource value: 0x7f0f0258
+            public const int member_revoked_error = 2131690072;
+
+            // aapt resource value: 0x7f0f0259
+            public const int message_7 = 2131690073;
+
+            // aapt resource value: 0x7f0f025a
+            public const int message_8 = 2131690074;
+
+            // aapt resource value: 0x7f0f025b
+            public const int month = 2131690075;
+
+            // aapt resource value: 0x7f0f025c
+            public const int NoConnectionMessage = 2131690076;
+
+            // aapt resource value: 0x7f0f025d
+            public const int NoConnectionTitle = 2131690077;
+
+            // aapt resource value: 0x7f0f025e
+            public const int NoInternetConnection = 2131690078;
+
+            // aapt resource value: 0x7f0f025f
+            public const int noInternetMsg = 2131690079;
+
+            // aapt resource value: 0x7f0f0260
+            public const int OK = 2131690080;
+
+            // aapt resource value: 0x7f0f0261
+            public const int Okay = 2131690081;
+
+            // aapt resource value: 0x7f0f0262
+            public const int Oops = 2131690082;
+
+            // aapt resource value: 0x7f0f0263
+            public const int openDrawerContentDescRes = 2131690083;
+
+            // aapt resource value: 0x7f0f0264
+            public const int password = 2131690084;
+
+            // aapt resource value: 0x7f0f0265
+            public const int PasswordCreate = 2131690085;
+
+            // aapt resource value: 0x7f0f0266
+            public const int PasswordText = 2131690086;
+
+            // aapt resource value: 0x7f0f0267
+            public const int pleaseSelectRating = 2131690087;
+
+            // aapt resource value: 0x7f0f0268
+            public const int problem_type_graph = 2131690088;
+
+            // aapt resource value: 0x7f0f0269
+            public const int rate_syvilin_appstore = 2131690089;
+
+            // aapt resource value: 0x7f0f026a
+            public const int rate_syvilin_title = 2131690090;
+
+            // aapt resource value: 0x7f0f026b
+            public const int serverDataError = 2131690091;
+
+            // aapt resource value: 0x7f0f026c
+            public const int signin = 2131690092;
+
+            // aapt resource value: 0x7f0f026d
+            public const int SignInPlayStoreSubscriptionError = 2131690093;
+
+            // aapt resource value: 0x7f0f026e
+            public const int SignInText = 2131690094;
+
+            // aapt resource value: 0x7f0f026f
+            public const int signupBlock_negativeButton = 2131690095;
+
+            // aapt resource value: 0x7f0f0270
+            public const int signupBlock_positiveButton = 2131690096;
+
+            // aapt resource value: 0x7f0f0271
+            public const int snack_button_dismiss = 2131690097;
+
+            // aapt resource value: 0x7f0f0272
+            public const int snack_login_already_signed = 2131690098;
+
+            // aapt resource value: 0x7f0f0273
+            public const int snackbar_dismiss = 2131690099;
+
+            // aapt resource value: 0x7f0f0274
+            public const int StartLearning = 2131690100;
+
+            // aapt resource value: 0x7f0f0275
+            public const int subject_graphing = 2131690101;
+
+            // aapt resource value: 0x7f0f0276
+            public const int SubscriptionPing_NoItemToRedeem = 2131690102;
+
+            // aapt resource value: 0x7f0f0277
+            public const int SubscriptionPing_NowRedeemed = 2131690103;
+
+            // aapt resource value: 0x7f0f0278
+            public const int SubscriptionPing_RestoreFailed = 2131690104;
+
+            // aapt resource value: 0x7f0f0279
+            public const int survey_empty_message = 2131690105;
+
+            // aapt resource value: 0x7f0f027a
+            public const int swver = 2131690106;
+
+            // aapt resource value: 0x7f0f027b
+            public const int terms_of_use = 2131690107;
+
+            // aapt resource value: 0x7f0f027c
+            public const int TimeSavePercent = 2131690108;
+
+            // aapt resource value: 0x7f0f027d
+            public const int TryAgain = 2131690109;
+
+            // aapt resource value: 0x7f0f027e
+            public const int tutor_wrong_payment_1 = 2131690110;
+
+            // aapt resource value: 0x7f0f027f
+            public const int tutor_wrong_payment_2 = 2131690111;
+
+            // aapt resource value: 0x7f0f0280
+            public const int tutors_sbs_not_english = 2131690112;
+
+            // aapt resource value: 0x7f0f0281
+            public const int upgrade = 2131690113;
+
+            // aapt resource value: 0x7f0f0282
+            public const int upgrade_contact_support = 2131690114;
+
+            // aapt resource value: 0x7f0f0283
+            public const int upgrade_error_already_upgraded = 2131690115;
+
+            // aapt resource value: 0x7f0f0284
+            public const int upgrade_error_unavailable = 2131690116;
+
+            // aapt resource value: 0x7f0f0285
+            public const int UpgradeSuccess = 2131690117;
+
+            // aapt resource value: 0x7f0f0286
+            public const int upload_failed = 2131690118;
+
+            // aapt resource value: 0x7f0f0287
+            public const int user_session_expired = 2131690119;
+
+            // aapt resource value: 0x7f0f0288
+            public const int Welcome = 2131690120;
+
+            // aapt resource value: 0x7f0f0289
+            public const int wstar = 2131690121;
+
+            // aapt resource value: 0x7f0f028a
+            public const int year = 2131690122;
+            
             static String() {
                 Android.Runtime.ResourceIdManager.UpdateIdValues();
             }
             
             private String() {
             }
+        }
+        
+        public partial class Array {
+            
+            // aapt resource value: 0x7f030000
+            public const int matrix_options = 2130903040;
+
+            static Array() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Array() {
+            }
+        }
+        
+        public partial class Boolean {
+            
+            // aapt resource value: 0x7f050000
+            public const int ShouldLockOrientation = 2131034112;
+
+            // aapt resource value: 0x7f050001
+            public const int UploadOCR = 2131034113;
+
+            static Boolean() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Boolean() {
+            }
+        }
+        
+        public partial class Color {
+            
+            // aapt resource value: 0x7f060000
+            public const int colorPrimary = 2131099648;
+
+            // aapt resource value: 0x7f060001
+            public const int icon_button_color = 2131099649;
+
+            // aapt resource value: 0x7f060002
+            public const int mw_bg_key = 2131099650;
+
+            // aapt resource value: 0x7f060003
+            public const int mw_bg_key_dark = 2131099651;
+
+            // aapt resource value: 0x7f060004
+            public const int mw_bg_key_light = 2131099652;
+
+            // aapt resource value: 0x7f060005
+            public const int mw_bg_keyshadow = 2131099653;
+
+            // aapt resource value: 0x7f060006
+            public const int mw_bg_primary = 2131099654;
+
+            // aapt resource value: 0x7f060007
+            public const int mw_fg_key_dark_secondary = 2131099655;
+
+            // aapt resource value: 0x7f060008
+            public const int mw_fg_key_green = 2131099656;
+
+            // aapt resource value: 0x7f060009
+            public const int mw_fg_key_primary_dark = 2131099657;
+
+            // aapt resource value: 0x7f06000a
+            public const int mw_fg_key_primary_light = 2131099658;
+
+            // aapt resource value: 0x7f06000b
+            public const int mw_fg_key_secondary = 2131099659;
+
+            // aapt resource value: 0x7f06000c
+            public const int secondaryInfoColor = 2131099660;
+
+            static Color() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Color() {
+            }
+        }
+        
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f080000
+            public const int account_bottom_nav_round = 2131230720;
+
+            // aapt resource value: 0x7f080001
+            public const int border_profile_active_background = 2131230721;
+
+            // aapt resource value: 0x7f080002
+            public const int border_profile_background = 2131230722;
+
+            // aapt resource value: 0x7f080003
+            public const int logo = 2131230723;
+
+            // aapt resource value: 0x7f080004
+            public const int menu_algebra = 2131230724;
+
+            // aapt resource value: 0x7f080005
+            public const int menu_algebra_white = 2131230725;
+
+            // aapt resource value: 0x7f080006
+            public const int menu_basicmath = 2131230726;
+
+            // aapt resource value: 0x7f080007
+            public const int menu_basicmath_white = 2131230727;
+
+            // aapt resource value: 0x7f080008
+            public const int menu_calculus = 2131230728;
+
+            // aapt resource value: 0x7f080009
+            public const int menu_calculus_white = 2131230729;
+
+            // aapt resource value: 0x7f08000a
+            public const int menu_chemistry = 2131230730;
+
+            // aapt resource value: 0x7f08000b
+            public const int menu_chemistry_white = 2131230731;
+
+            // aapt resource value: 0x7f08000c
+            public const int menu_finitemath = 2131230732;
+
+            // aapt resource value: 0x7f08000d
+            public const int menu_finitemath_white = 2131230733;
+
+            // aapt resource value: 0x7f08000e
+            public const int menu_graphing = 2131230734;
+
+            // aapt resource value: 0x7f08000f
+            public const int menu_graphing_white = 2131230735;
+
+            // aapt resource value: 0x7f080010
+            public const int menu_linearalgebra = 2131230736;
+
+            // aapt resource value: 0x7f080011
+            public const int menu_linearalgebra_white = 2131230737;
+
+            // aapt resource value: 0x7f080012
+            public const int menu_prealgebra = 2131230738;
+
+            // aapt resource value: 0x7f080013
+            public const int menu_prealgebra_white = 2131230739;
+
+            // aapt resource value: 0x7f080014
+            public const int menu_precalculus = 2131230740;
+
+            // aapt resource value: 0x7f080015
+            public const int menu_precalculus_white = 2131230741;
+
+            // aapt resource value: 0x7f080016
+            public const int menu_statistics = 2131230742;
+
+            // aapt resource value: 0x7f080017
+            public const int menu_statistics_white = 2131230743;
+
+            // aapt resource value: 0x7f080018
+            public const int menu_trigonometry = 2131230744;
+
+            // aapt resource value: 0x7f080019
+            public const int menu_trigonometry_white = 2131230745;
+
+            // aapt resource value: 0x7f08001a
+            public const int syvilin_icon_chat_rounded = 2131230746;
+
+            static Drawable() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
+        public partial class Id {
+            
+            // aapt resource value: 0x7f090000
+            public const int action_about = 2131296256;
+
+            // aapt resource value: 0x7f090001
+            public const int action_account = 2131296257;
+
+            // aapt resource value: 0x7f090002
+            public const int action_algebra = 2131296258;
+
+            // aapt resource value: 0x7f090003
+            public const int action_basicmath = 2131296259;
+
+            // aapt resource value: 0x7f090004
+            public const int action_calculus = 2131296260;
+
+            // aapt resource value: 0x7f090005
+            public const int action_chemistry = 2131296261;
+
+            // aapt resource value: 0x7f090006
+            public const int action_examples = 2131296262;
+
+            // aapt resource value: 0x7f090007
+            public const int action_finitemath = 2131296263;
+
+            // aapt resource value: 0x7f090008
+            public const int action_graphing = 2131296264;
+
+            // aapt resource value: 0x7f090009
+            public const int action_help = 2131296265;
+
+            // aapt resource value: 0x7f09000a
+            public const int action_linearalgebra = 2131296266;
+
+            // aapt resource value: 0x7f09000b
+            public const int action_prealgebra = 2131296267;
+
+            // aapt resource value: 0x7f09000c
+            public const int action_precalculus = 2131296268;
+
+            // aapt resource value: 0x7f09000d
+            public const int action_signin = 2131296269;
+
+            // aapt resource value: 0x7f09000e
+            public const int action_statistics = 2131296270;
+
+            // aapt resource value: 0x7f09000f
+            public const int action_trigonometry = 2131296271;
+
+            // aapt resource value: 0x7f090010
+            public const int action_upgrade = 2131296272;
+
+            // aapt resource value: 0x7f090011
+            public const int body_stub = 2131296273;
+
+            // aapt resource value: 0x7f090012
+            public const int btn_done = 2131296274;
+
+            // aapt resource value: 0x7f090013
+            public const int btn_facebook_view = 2131296275;
+
+            // aapt resource value: 0x7f090014
+            public const int btn_google_view = 2131296276;
+
+            // aapt resource value: 0x7f090015
+            public const int btn_signinup = 2131296277;
+
+            // aapt resource value: 0x7f090016
+            public const int btn_submit = 2131296278;
+
+            // aapt resource value: 0x7f090017
+            public const int btn_update_password = 2131296279;
+
+            // aapt resource value: 0x7f090018
+            public const int btnCancel = 2131296280;
+
+            // aapt resource value: 0x7f090019
+            public const int btnEmail = 2131296281;
+
+            // aapt resource value: 0x7f09001a
+            public const int btnFacebookSignInUp = 2131296282;
+
+            // aapt resource value: 0x7f09001b
+            public const int btnGoogleSignInUp = 2131296283;
+
+            // aapt resource value: 0x7f09001c
+            public const int btnNewAccount = 2131296284;
+
+            // aapt resource value: 0x7f09001d
+            public const int btnOk = 2131296285;
+
+            // aapt resource value: 0x7f09001e
+            public const int btnPassword = 2131296286;
+
+            // aapt resource value: 0x7f09001f
+            public const int btnSettings = 2131296287;
+
+            // aapt resource value: 0x7f090020
+            public const int btnSignIn = 2131296288;
+
+            // aapt resource value: 0x7f090021
+            public const int btnSignOut = 2131296289;
+
+            // aapt resource value: 0x7f090022
+            public const int btnSignUp = 2131296290;
+
+            // aapt resource value: 0x7f090023
+            public const int btnSubmit = 2131296291;
+
+            // aapt resource value: 0x7f090024
+            public const int btnSubscription = 2131296292;
+
+            // aapt resource value: 0x7f090025
+            public const int button_elementNext = 2131296293;
+
+            // aapt resource value: 0x7f090026
+            public const int button_elementPrevious = 2131296294;
+
+            // aapt resource value: 0x7f090027
+            public const int button_insert = 2131296295;
+
+            // aapt resource value: 0x7f090028
+            public const int camera_capture_button = 2131296296;
+
+            // aapt resource value: 0x7f090029
+            public const int camera_crosshair = 2131296297;
+
+            // aapt resource value: 0x7f09002a
+            public const int camera_light_button = 2131296298;
+
+            // aapt resource value: 0x7f09002b
+            public const int camera_preview = 2131296299;
+
+            // aapt resource value: 0x7f09002c
+            public const int camphoto_crosshair = 2131296300;
+
+            // aapt resource value: 0x7f09002d
+            public const int camphoto_flash = 2131296301;
+
+            // aapt resource value: 0x7f09002e
+            public const int camphoto_layTutorial = 2131296302;
+
+            // aapt resource value: 0x7f09002f
+            public const int camphoto_shutter = 2131296303;
+
+            // aapt resource value: 0x7f090030
+            public const int camphoto_snackbar = 2131296304;
+
+            // aapt resource value: 0x7f090031
+            public const int camphoto_texture = 2131296305;
+
+            // aapt resource value: 0x7f090032
+            public const int clSnackbar = 2131296306;
+
+            // aapt resource value: 0x7f090033
+            public const int Comment = 2131296307;
+
+            // aapt resource value: 0x7f090034
+            public const int done = 2131296308;
+
+            // aapt resource value: 0x7f090035
+            public const int drawerLayout = 2131296309;
+
+            // aapt resource value: 0x7f090036
+            public const int envLabel = 2131296310;
+
+            // aapt resource value: 0x7f090037
+            public const int err_email_facebook = 2131296311;
+
+            // aapt resource value: 0x7f090038
+            public const int err_email_invalid = 2131296312;
+
+            // aapt resource value: 0x7f090039
+            public const int err_email_not_found = 2131296313;
+
+            // aapt resource value: 0x7f09003a
+            public const int err_email_taken = 2131296314;
+
+            // aapt resource value: 0x7f09003b
+            public const int err_facebook_email_token = 2131296315;
+
+            // aapt resource value: 0x7f09003c
+            public const int err_generic = 2131296316;
+
+            // aapt resource value: 0x7f09003d
+            public const int err_password_invalid = 2131296317;
+
+            // aapt resource value: 0x7f09003e
+            public const int err_password_simple = 2131296318;
+
+            // aapt resource value: 0x7f09003f
+            public const int err_user_not_found = 2131296319;
+
+            // aapt resource value: 0x7f090040
+            public const int errorEmailEmpty = 2131296320;
+
+            // aapt resource value: 0x7f090041
+            public const int errorEmailInvalid = 2131296321;
+
+            // aapt resource value: 0x7f090042
+            public const int errorEmailTaken = 2131296322;
+
+            // aapt resource value: 0x7f090043
+            public const int errorPasswordEmpty = 2131296323;
+
+            // aapt resource value: 0x7f090044
+            public const int errorPasswordInvalid = 2131296324;
+
+            // aapt resource value: 0x7f090045
+            public const int errorPasswordSimple = 2131296325;
+
+            // aapt resource value: 0x7f090046
+            public const int errorSubscriptionUsed = 2131296326;
+
+            // aapt resource value: 0x7f090047
+            public const int errorUserNotFound = 2131296327;
+
+            // aapt resource value: 0x7f090048
+            public const int etSearch = 2131296328;
+
+            // aapt resource value: 0x7f090049
+            public const int fl_content = 2131296329;
+
+            // aapt resource value: 0x7f09004a
+            public const int formEmailBtnPay = 2131296330;
+
+            // aapt resource value: 0x7f09004b
+            public const int formEmailCurEmailText = 2131296331;
+
+            // aapt resource value: 0x7f09004c
+            public const int formEmailCurPasswordText = 2131296332;
+
+            // aapt resource value: 0x7f09004d
+            public const int formEmailNewEmailText = 2131296333;
+
+            // aapt resource value: 0x7f09004e
+            public const int formErrorEmailInvalid = 2131296334;
+
+            // aapt resource value: 0x7f09004f
+            public const int formErrorEmailTaken = 2131296335;
+
+            // aapt resource value: 0x7f090050
+            public const int formErrorEmailUnchanged = 2131296336;
+
+            // aapt resource value: 0x7f090051
+            public const int formErrorPasswordInvalid = 2131296337;
+
+            // aapt resource value: 0x7f090052
+            public const int forms_stub = 2131296338;
+
+            // aapt resource value: 0x7f090053
+            public const int grid = 2131296339;
+
+            // aapt resource value: 0x7f090054
+            public const int helpView = 2131296340;
+
+            // aapt resource value: 0x7f090055
+            public const int imgMW = 2131296341;
+
+            // aapt resource value: 0x7f090056
+            public const int inflator_stub = 2131296342;
+
+            // aapt resource value: 0x7f090057
+            public const int innerContent = 2131296343;
+
+            // aapt resource value: 0x7f090058
+            public const int insert = 2131296344;
+
+            // aapt resource value: 0x7f090059
+            public const int keyboard = 2131296345;
+
+            // aapt resource value: 0x7f09005a
+            public const int lay_create_wrapper = 2131296346;
+
+            // aapt resource value: 0x7f09005b
+            public const int lay_form = 2131296347;
+
+            // aapt resource value: 0x7f09005c
+            public const int lay_keyboard = 2131296348;
+
+            // aapt resource value: 0x7f09005d
+            public const int lay_loader = 2131296349;
+
+            // aapt resource value: 0x7f09005e
+            public const int layForm = 2131296350;
+
+            // aapt resource value: 0x7f09005f
+            public const int layMlpOverlay = 2131296351;
+
+            // aapt resource value: 0x7f090060
+            public const int layout_elementBox = 2131296352;
+
+            // aapt resource value: 0x7f090061
+            public const int layoutBillingPageBuilder = 2131296353;
+
+            // aapt resource value: 0x7f090062
+            public const int layTutorial = 2131296354;
+
+            // aapt resource value: 0x7f090063
+            public const int ll = 2131296355;
+
+            // aapt resource value: 0x7f090064
+            public const int llRoot = 2131296356;
+
+            // aapt resource value: 0x7f090065
+            public const int lvListChapters = 2131296357;
+
+            // aapt resource value: 0x7f090066
+            public const int lvTopics = 2131296358;
+
+            // aapt resource value: 0x7f090067
+            public const int mathPixFormCameraContainer = 2131296359;
+
+            // aapt resource value: 0x7f090068
+            public const int navView = 2131296360;
+
+            // aapt resource value: 0x7f090069
+            public const int password_invalid_current = 2131296361;
+
+            // aapt resource value: 0x7f09006a
+            public const int password_invalid_new = 2131296362;
+
+            // aapt resource value: 0x7f09006b
+            public const int password_mismatch = 2131296363;
+
+            // aapt resource value: 0x7f09006c
+            public const int password_too_simple = 2131296364;
+
+            // aapt resource value: 0x7f09006d
+            public const int pic_logo = 2131296365;
+
+            // aapt resource value: 0x7f09006e
+            public const int popup = 2131296366;
+
+            // aapt resource value: 0x7f09006f
+            public const int privacyView = 2131296367;
+
+            // aapt resource value: 0x7f090070
+            public const int Question = 2131296368;
+
+            // aapt resource value: 0x7f090071
+            public const int rateUsView = 2131296369;
+
+            // aapt resource value: 0x7f090072
+            public const int ratings_layout = 2131296370;
+
+            // aapt resource value: 0x7f090073
+            public const int ratingView = 2131296371;
+
+            // aapt resource value: 0x7f090074
+            public const int restoreView = 2131296372;
+
+            // aapt resource value: 0x7f090075
+            public const int RetryButton = 2131296373;
+
+            // aapt resource value: 0x7f090076
+            public const int searchButton = 2131296374;
+
+            // aapt resource value: 0x7f090077
+            public const int skip1 = 2131296375;
+
+            // aapt resource value: 0x7f090078
+            public const int skip2 = 2131296376;
+
+            // aapt resource value: 0x7f090079
+            public const int skip2_5 = 2131296377;
+
+            // aapt resource value: 0x7f09007a
+            public const int skip3 = 2131296378;
+
+            // aapt resource value: 0x7f09007b
+            public const int spinner_elementList = 2131296379;
+
+            // aapt resource value: 0x7f09007c
+            public const int SpinnerColumns = 2131296380;
+
+            // aapt resource value: 0x7f09007d
+            public const int SpinnerRows = 2131296381;
+
+            // aapt resource value: 0x7f09007e
+            public const int splash_wrap = 2131296382;
+
+            // aapt resource value: 0x7f09007f
+            public const int spnEnvironment = 2131296383;
+
+            // aapt resource value: 0x7f090080
+            public const int step3Instructions = 2131296384;
+
+            // aapt resource value: 0x7f090081
+            public const int stub_import = 2131296385;
+
+            // aapt resource value: 0x7f090082
+            public const int stubCreateAccount = 2131296386;
+
+            // aapt resource value: 0x7f090083
+            public const int stubvp = 2131296387;
+
+            // aapt resource value: 0x7f090084
+            public const int Submit = 2131296388;
+
+            // aapt resource value: 0x7f090085
+            public const int termsView = 2131296389;
+
+            // aapt resource value: 0x7f090086
+            public const int textView_a = 2131296390;
+
+            // aapt resource value: 0x7f090087
+            public const int textView_b = 2131296391;
+
+            // aapt resource value: 0x7f090088
+            public const int textView_c = 2131296392;
+
+            // aapt resource value: 0x7f090089
+            public const int textView_d = 2131296393;
+
+            // aapt resource value: 0x7f09008a
+            public const int title = 2131296394;
+
+            // aapt resource value: 0x7f09008b
+            public const int toolbar = 2131296395;
+
+            // aapt resource value: 0x7f09008c
+            public const int trig_func_parent = 2131296396;
+
+            // aapt resource value: 0x7f09008d
+            public const int tutorials = 2131296397;
+
+            // aapt resource value: 0x7f09008e
+            public const int tvSearch = 2131296398;
+
+            // aapt resource value: 0x7f09008f
+            public const int txt_cur_password = 2131296399;
+
+            // aapt resource value: 0x7f090090
+            public const int txt_email = 2131296400;
+
+            // aapt resource value: 0x7f090091
+            public const int txt_forgot = 2131296401;
+
+            // aapt resource value: 0x7f090092
+            public const int txt_legal = 2131296402;
+
+            // aapt resource value: 0x7f090093
+            public const int txt_new_password = 2131296403;
+
+            // aapt resource value: 0x7f090094
+            public const int txt_new_password2 = 2131296404;
+
+            // aapt resource value: 0x7f090095
+            public const int txt_password = 2131296405;
+
+            // aapt resource value: 0x7f090096
+            public const int txt_switch = 2131296406;
+
+            // aapt resource value: 0x7f090097
+            public const int txtEmail = 2131296407;
+
+            // aapt resource value: 0x7f090098
+            public const int txtMessage = 2131296408;
+
+            // aapt resource value: 0x7f090099
+            public const int txtPassword = 2131296409;
+
+            // aapt resource value: 0x7f09009a
+            public const int txtSuggestion = 2131296410;
+
+            // aapt resource value: 0x7f09009b
+            public const int txtTitle = 2131296411;
+
+            // aapt resource value: 0x7f09009c
+            public const int upgradeLayout = 2131296412;
+
+            // aapt resource value: 0x7f09009d
+            public const int verDetailTxt = 2131296413;
+
+            // aapt resource value: 0x7f09009e
+            public const int view_stub = 2131296414;
+
+            // aapt resource value: 0x7f09009f
+            public const int Viewport = 2131296415;
+
+            // aapt resource value: 0x7f0900a0
+            public const int viewstub_import = 2131296416;
+
+            // aapt resource value: 0x7f0900a1
+            public const int webView = 2131296417;
+
+            // aapt resource value: 0x7f0900a2
+            public const int webview = 2131296418;
+
+            // aapt resource value: 0x7f0900a3
+            public const int wvGraph = 2131296419;
+
+            // aapt resource value: 0x7f0900a4
+            public const int wvSteps = 2131296420;
+
+            // aapt resource value: 0x7f0900a5
+            public const int zoomIn = 2131296421;
+
+            // aapt resource value: 0x7f0900a6
+            public const int zoomOut = 2131296422;
+
+            // aapt resource value: 0x7f0900a7
+            public const int zoomReset = 2131296423;
+
+            static Id() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Id() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int About = 2131492864;
+
+            // aapt resource value: 0x7f0c0001
+            public const int aboutPrivacy = 2131492865;
+
+            // aapt resource value: 0x7f0c0002
+            public const int aboutTerms = 2131492866;
+
+            // aapt resource value: 0x7f0c0003
+            public const int account = 2131492867;
+
+            // aapt resource value: 0x7f0c0004
+            public const int adapter_examples = 2131492868;
+
+            // aapt resource value: 0x7f0c0005
+            public const int camera_photo = 2131492869;
+
+            // aapt resource value: 0x7f0c0006
+            public const int CameraActivity = 2131492870;
+
+            // aapt resource value: 0x7f0c0007
+            public const int CameraPermissionDialog = 2131492871;
+
+            // aapt resource value: 0x7f0c0008
+            public const int CameraPermissionTitleStub = 2131492872;
+
+            // aapt resource value: 0x7f0c0009
+            public const int dialog_custom_title = 2131492873;
+
+            // aapt resource value: 0x7f0c000a
+            public const int dialog_forgot_password = 2131492874;
+
+            // aapt resource value: 0x7f0c000b
+            public const int dialog_forgot_password_check_email = 2131492875;
+
+            // aapt resource value: 0x7f0c000c
+            public const int dialog_periodictable = 2131492876;
+
+            // aapt resource value: 0x7f0c000d
+            public const int dialog_progress = 2131492877;
+
+            // aapt resource value: 0x7f0c000e
+            public const int dialog_survey = 2131492878;
+
+            // aapt resource value: 0x7f0c000f
+            public const int dialog_trig = 2131492879;
+
+            // aapt resource value: 0x7f0c0010
+            public const int dialog_trig_title = 2131492880;
+
+            // aapt resource value: 0x7f0c0011
+            public const int dialog_webview = 2131492881;
+
+            // aapt resource value: 0x7f0c0012
+            public const int DialogLogin = 2131492882;
+
+            // aapt resource value: 0x7f0c0013
+            public const int ErrorDialog = 2131492883;
+
+            // aapt resource value: 0x7f0c0014
+            public const int ErrorTitleStub = 2131492884;
+
+            // aapt resource value: 0x7f0c0015
+            public const int ExamplesActivity = 2131492885;
+
+            // aapt resource value: 0x7f0c0016
+            public const int facebook_button = 2131492886;
+
+            // aapt resource value: 0x7f0c0017
+            public const int fragment_element_form = 2131492887;
+
+            // aapt resource value: 0x7f0c0018
+            public const int GraphGesture = 2131492888;
+
+            // aapt resource value: 0x7f0c0019
+            public const int include_new_account = 2131492889;
+
+            // aapt resource value: 0x7f0c001a
+            public const int include_upgrade_with_tutor = 2131492890;
+
+            // aapt resource value: 0x7f0c001b
+            public const int kbd_periodictable = 2131492891;
+
+            // aapt resource value: 0x7f0c001c
+            public const int layout_body_upgrade = 2131492892;
+
+            // aapt resource value: 0x7f0c001d
+            public const int LearnMoreTutoringDialog = 2131492893;
+
+            // aapt resource value: 0x7f0c001e
+            public const int MainDrawerLayout = 2131492894;
+
+            // aapt resource value: 0x7f0c001f
+            public const int MathPix = 2131492895;
+
+            // aapt resource value: 0x7f0c0020
+            public const int matrix_dialog = 2131492896;
+
+            // aapt resource value: 0x7f0c0021
+            public const int matrix_dialog_title = 2131492897;
+
+            // aapt resource value: 0x7f0c0022
+            public const int MlpOverlay = 2131492898;
+
+            // aapt resource value: 0x7f0c0023
+            public const int MlpOverlayEmail = 2131492899;
+
+            // aapt resource value: 0x7f0c0024
+            public const int NoConnection = 2131492900;
+
+            // aapt resource value: 0x7f0c0025
+            public const int Notifications = 2131492901;
+
+            // aapt resource value: 0x7f0c0026
+            public const int password = 2131492902;
+
+            // aapt resource value: 0x7f0c0027
+            public const int RateSolutionDialog = 2131492903;
+
+            // aapt resource value: 0x7f0c0028
+            public const int RateTitleStub = 2131492904;
+
+            // aapt resource value: 0x7f0c0029
+            public const int sign_up_required_popup = 2131492905;
+
+            // aapt resource value: 0x7f0c002a
+            public const int SignInUpAcitivty_legacy = 2131492906;
+
+            // aapt resource value: 0x7f0c002b
+            public const int splash = 2131492907;
+
+            // aapt resource value: 0x7f0c002c
+            public const int store_rating_confirmation_popup = 2131492908;
+
+            // aapt resource value: 0x7f0c002d
+            public const int syvilin_xforms_wrapper = 2131492909;
+
+            // aapt resource value: 0x7f0c002e
+            public const int SyvilinRatingView = 2131492910;
+
+            // aapt resource value: 0x7f0c002f
+            public const int topic_dialog = 2131492911;
+
+            // aapt resource value: 0x7f0c0030
+            public const int topic_dialog_title = 2131492912;
+
+            // aapt resource value: 0x7f0c0031
+            public const int TopicSurveyDialog = 2131492913;
+
+            // aapt resource value: 0x7f0c0032
+            public const int Tutorial = 2131492914;
+
+            // aapt resource value: 0x7f0c0033
+            public const int view_googlesigninbutton = 2131492915;
+
+            // aapt resource value: 0x7f0c0034
+            public const int ViewSteps = 2131492916;
+
+            static Layout() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
+        public partial class Menu {
+            
+            // aapt resource value: 0x7f0d0000
+            public const int drawer_menu = 2131558400;
+
+            // aapt resource value: 0x7f0d0001
+            public const int ProblemActions = 2131558401;
+
+            static Menu() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Menu() {
+            }
+        }
+        
+        public partial class Mipmap {
+            
+            // aapt resource value: 0x7f0e0000
+            public const int ic_launcher = 2131623936;
+
+            static Mipmap() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Mipmap() {
+            }
+        }
+        
+        public partial class Style {
+            
+            // aapt resource value: 0x7f100000
+            public const int AlertDialogStyle = 2131755008;
+
+            // aapt resource value: 0x7f100001
+            public const int AlertDialogTranslucent = 2131755009;
+
+            // aapt resource value: 0x7f100002
+            public const int AppTheme_Dialog = 2131755010;
+
+            // aapt resource value: 0x7f100003
+            public const int ButtonStyle = 2131755011;
+
+            // aapt resource value: 0x7f100004
+            public const int RadioButtonStandardNoFade = 2131755012;
+
+            // aapt resource value: 0x7f100005
+            public const int Theme_Syvilin = 2131755013;
+
+            // aapt resource value: 0x7f100006
+            public const int Theme_Syvilin_Dialog_Phone = 2131755014;
+
+            // aapt resource value: 0x7f100007
+            public const int Theme_Syvilin_Overlay = 2131755015;
+
+            // aapt resource value: 0x7f100008
+            public const int Tutorial = 2131755016;
+
+            static Style() {
+                Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
+        
+        public partial class Styleable {
+            
+            public static int[] ActionBar;
+            public static int[] ActionBarLayout;
+            public static int[] ActionMenuItemView;
+            public static int[] ActionMenuView;
+            public static int[] ActionMode;
+            public static int[] ActivityChooserView;
+            public static int[] AdsAttrs;
+            public static int[] AlertDialog;
+            public static int[] AnimatedStateListDrawableCompat;
+            public static int[] AnimatedStateListDrawableItem;
+            public static int[] AnimatedStateListDrawableTransition;
+            public static int[] AppBarLayout;
+            public static int[] AppBarLayoutStates;
+            public static int[] AppBarLayout_Layout;
+            public static int[] AppCompatImageView;
+            public static int[] AppCompatSeekBar;
+            public static int[] AppCompatTextHelper;
+            public static int[] AppCompatTextView;
+            public static int[] AppCompatTheme;
+            public static int[] BottomAppBar;
+            public static int[] BottomNavigationView;
+            public static int[] BottomSheetBehavior_Layout;
+            public static int[] ButtonBarLayout;
+            public static int[] CardView;
+            public static int[] Chip;
+            public static int[] ChipGroup;
+            public static int[] CollapsingToolbarLayout;
+            public static int[] CollapsingToolbarLayout_Layout;
+            public static int[] ColorStateListItem;
+            public static int[] CompoundButton;
+            public static int[] com_facebook_like_view;
+            public static int[] com_facebook_login_view;
+            public static int[] com_facebook_profile_picture_view;
+            public static int[] CoordinatorLayout;
+            public static int[] CoordinatorLayout_Layout;
+            public static int[] DesignTheme;
+            public static int[] DrawerArrowToggle;
+            public static int[] FloatingActionButton;
+            public static int[] FloatingActionButton_Behavior_Layout;
+            public static int[] FlowLayout;
+            public static int[] FontFamily;
+            public static int[] FontFamilyFont;
+            public static int[] ForegroundLinearLayout;
+            public static int[] GradientColor;
+            public static int[] GradientColorItem;
+            public static int[] LinearLayoutCompat;
+            public static int[] LinearLayoutCompat_Layout;
+            public static int[] ListPopupWindow;
+            public static int[] LoadingImageView;
+            public static int[] MaterialButton;
+            public static int[] MaterialCardView;
+            public static int[] MaterialComponentsTheme;
+            public static int[] MediaRouteButton;
+            public static int[] MenuGroup;
+            public static int[] MenuItem;
+            public static int[] MenuView;
+            public static int[] NavigationView;
+            public static int[] PopupWindow;
+            public static int[] PopupWindowBackgroundState;
+            public static int[] RecycleListView;
+            public static int[] RecyclerView;
+            public static int[] ScrimInsetsFrameLayout;
+            public static int[] ScrollingViewBehavior_Layout;
+            public static int[] SearchView;
+            public static int[] SignInButton;
+            public static int[] Snackbar;
+            public static int[] SnackbarLayout;
+            public static int[] Spinner;
+            public static int[] StateListDrawable;
+            public static int[] StateListDrawableItem;
+            public static int[] SwitchCompat;
+            public static int[] TabItem;
+            public static int[] TabLayout;
+            public static int[] TextAppearance;
+            public static int[] TextInputLayout;
+            public static int[] ThemeEnforcement;
+            public static int[] Toolbar;
+            public static int[] View;
+            public static int[] ViewBackgroundHelper;
+            public static int[] ViewStubCompat;
         }
     }
 }
