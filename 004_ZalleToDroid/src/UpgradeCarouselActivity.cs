@@ -12,7 +12,9 @@ using Xamarin;
 using Xamarin.Forms;
 using ZalleTo;
 using Android.Support.Design.Widget;
-using Xamarin.InAppBilling;
+using Plugin.InAppBilling;
+using Plugin.InAppBilling.Abstractions;
+using System.Linq;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using com.amazon.device.iap.cpt;
@@ -28,7 +30,7 @@ namespace ZalleTo.Droid
 		private const string monthlyCode = "monthly";
 		new private const string amazonPrefix = "com.galmevex.syvilin.amazon.";
 
-		private List<Product> products;
+		private List<InAppBillingProduct> products;
 		private RequestOutput amazonRO;
 		private string strMonthlyPrice;
 		private string strYearlyPrice;
@@ -79,7 +81,7 @@ namespace ZalleTo.Droid
 			} else {
 				try
 				{
-					billingHelper.HandleActivityResult(requestCode, resultCode, data);
+					InAppBillingImplementation.HandleActivityResult(requestCode, resultCode, data);
 				}
 				catch (NullReferenceException nre)
 				{
@@ -104,7 +106,7 @@ namespace ZalleTo.Droid
 			base.OnResume ();
 
 			if (billingHelper == null) {
-				billingHelper = new BillingHelper (this);
+				billingHelper = new BillingHelper ();
 			}
 
 			RunOnUiThread (delegate {
@@ -122,8 +124,8 @@ namespace ZalleTo.Droid
 			if (DataSvcHelper.IsConnected ()) {
 				ShowLoading ();
 
-				billingHelper.OnInventoryDone += delegate(List<Product> p) {
-					products = p;
+				billingHelper.OnGetSubscriptionPlans += delegate(IEnumerable<InAppBillingProduct> p) {
+					products = p?.ToList();
 
 					if (products != null && products.Count > 0) {
 
@@ -131,7 +133,7 @@ namespace ZalleTo.Droid
 					}
 				};
 
-				billingHelper.GetInventory ();
+				billingHelper.TryDo (BillingHelper.BillingAction.Plans, null);
 
 			} else {
 				Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder (this);
@@ -153,7 +155,7 @@ namespace ZalleTo.Droid
 			SetupDialog ();
 			base.Init ();
 			UpdateDrawerToBackButton ();
-			xform = new UpgradeCarouselForm (true, LayoutHelper.isTablet(this) ? LayoutHelper.dialogWidth : LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.Density) - 25, LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.HeightPixels, this.Resources.DisplayMetrics.Density));
+			xform = new UpgradeCarouselForm (true, LayoutHelper.isTablet() ? LayoutHelper.dialogWidth : (int)LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.WidthPixels) - 25, (int)LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.HeightPixels));
 
 			//Grab the stub
 			ViewStub stub = FindViewById<ViewStub>(Resource.Id.forms_stub);
@@ -161,16 +163,16 @@ namespace ZalleTo.Droid
 			stub.LayoutResource = Resource.Layout.syvilin_xforms_wrapper;
 			imported_stub = stub.Inflate();
 
-			Xamarin.Forms.Rectangle xform_bound = new Xamarin.Forms.Rectangle(0, 0, LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.Density), LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.HeightPixels, this.Resources.DisplayMetrics.Density));
+			Xamarin.Forms.Rectangle xform_bound = new Xamarin.Forms.Rectangle(0, 0, LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.WidthPixels), LayoutHelper.ConvertPixelsToDp(this.Resources.DisplayMetrics.HeightPixels));
 
-			if (LayoutHelper.isTablet(this)) 
+			if (LayoutHelper.isTablet()) 
 			{
 				xform_bound.Width = LayoutHelper.dialogWidth;
 			}
 				
 			var ll = (LinearLayout) this.FindViewById (Resource.Id.ll);
 
-			Android.Views.View v_xform = XForms.ConvertCarouselToNative (xform, xform_bound, this.Resources.DisplayMetrics.Density);
+			Android.Views.View v_xform = XForms.ConvertFormsToNative (xform.Children[0].Content, xform_bound, this.Resources.DisplayMetrics.Density);
 
 			xform.upgradeHandler += delegate(object sender, EventArgs e) {
 
@@ -187,7 +189,7 @@ namespace ZalleTo.Droid
 			};
 
 			ll.AddView (v_xform);
-			RequestedOrientation = LayoutHelper.GetOrientationForLock(this);
+			RequestedOrientation = LayoutHelper.GetOrientationForLock();
 			SetDialogSize(0);
 		}
 
@@ -213,19 +215,19 @@ namespace ZalleTo.Droid
 					if(p.ProductId == "android.test.purchased")
 					{
 						strMonthlyPrice = MonthlyTestPrice;
-						strYearlyPrice = p.Price;
+						strYearlyPrice = p.LocalizedPrice;
 						monthlyPrice = decimal.Parse(Regex.Replace(strMonthlyPrice, "[^\\d.]", ""));
 						yearlyPrice = decimal.Parse(Regex.Replace(strYearlyPrice, "[^\\d.]", ""));
 
 					}
 					if (p.ProductId == monthlyCode)
                 	{
-                   		strMonthlyPrice = p.Price;
+                   		strMonthlyPrice = p.LocalizedPrice;
                     	monthlyPrice = decimal.Parse(Regex.Replace(strMonthlyPrice, "[^\\d.]", ""));
                 	}
                 	else if (p.ProductId == yearlyCode)
                 	{
-                    	strYearlyPrice = p.Price;
+                    	strYearlyPrice = p.LocalizedPrice;
                     	yearlyPrice = decimal.Parse(Regex.Replace(strYearlyPrice, "[^\\d.]", ""));
                 	}
 				} catch (FormatException fe) {
@@ -280,9 +282,9 @@ namespace ZalleTo.Droid
 		/// </param>
 		protected void Purchase(string prodId, decimal amount)
 		{
-			Product product = new Product ();
+			InAppBillingProduct product = new InAppBillingProduct ();
 
-			foreach(Product p in products)
+			foreach(InAppBillingProduct p in products)
 			{
 				if(p.ProductId == prodId)
 				{
@@ -291,14 +293,14 @@ namespace ZalleTo.Droid
 				}
 			}
 
-			billingHelper.OnProductPurchased += delegate(int response, Purchase purchase, string purchaseData, string purchaseSignature) {
+			billingHelper.OnProductPurchased += delegate(InAppBillingPurchase purchase) {
 				Task.Run (async () => {
-					string packagename = purchase.PackageName;
+					string packagename = PackageName;
 
 					string productid = purchase.ProductId;
 
 					string purchasetoken = purchase.PurchaseToken;
-					string orderid = purchase.OrderId;
+					string orderid = purchase.Id;
 
 					if( await IAP.validateGoogleReceipt(packagename, productid, purchasetoken, orderid, amount) )
 					{
@@ -314,7 +316,7 @@ namespace ZalleTo.Droid
 				
 			};
 
-			billingHelper.OnProductPurchasedError += delegate(int responseCode, string sku) {
+			billingHelper.OnError += delegate(int responseCode) {
 				int resourceMessageId = 0;
 
 				switch (responseCode) {
@@ -332,6 +334,11 @@ namespace ZalleTo.Droid
 				case 7:
 					resourceMessageId = Resource.String.upgrade_error_already_upgraded;
 					break;
+
+				// BillingHelper.OnError passes the message's string id itself.
+				default:
+					resourceMessageId = responseCode;
+					break;
 				}
 
 				if (resourceMessageId > 0) {
@@ -341,7 +348,7 @@ namespace ZalleTo.Droid
 				}
 				};
 
-			billingHelper.Purchase (product);
+			billingHelper.TryDo (BillingHelper.BillingAction.Purchase, product);
 		}
 
 		/// <summary>
