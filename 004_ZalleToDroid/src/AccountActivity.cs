@@ -8,7 +8,7 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Android.Content;
-using ZalleTo.Messages;
+using ZalleTo;
 using Android.Graphics;
 using Java.Util.Concurrent;
 using Android.Util;
@@ -134,7 +134,7 @@ namespace ZalleTo.Droid
 			};
 			LinearLayout llRoot = (LinearLayout)FindViewById(Resource.Id.llRoot );
 			// Passed by ref so the helper can apply its standard maximum width to the root layout.
-			LayoutHelper.SetStandardMaxWidthForLinearLayout (this, ref llRoot);
+			LayoutHelper.SetStandardMaxWidthForLinearLayout (ref llRoot);
 		}
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace ZalleTo.Droid
             string logMsg = System.Environment.NewLine + "*********************************************" + 
                                 System.Environment.NewLine + msg + System.Environment.NewLine + 
                                 "*********************************************" + System.Environment.NewLine;
-            Log.Debug(tag, logMsg);
+            Android.Util.Log.Debug(tag, logMsg);
         }
 
         public static void LogException(string tag, System.Exception ex)
@@ -47,7 +47,7 @@ namespace ZalleTo.Droid
             string logMsg = System.Environment.NewLine + "*********************************************" + 
                                 System.Environment.NewLine + ex.Message + System.Environment.NewLine + ex.StackTrace + 
                                 System.Environment.NewLine + "*********************************************" + System.Environment.NewLine;
-            Log.Debug(tag, logMsg);
+            Android.Util.Log.Debug(tag, logMsg);
         }
 
         /// <summary>

@@ -21,7 +21,6 @@ using Plugin.CurrentActivity;
 using Plugin.InAppBilling;
 using Plugin.InAppBilling.Abstractions;
 
-using Microsoft.OnlineServices;
 using ZalleTo.Droid.Helpers;
 
 

@@ -2,6 +2,8 @@ using Android.App;
 using ZalleTo.Droid;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.ChatClient_Android))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

@@ -10,6 +10,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Math = System.Math;
 using Color = Android.Graphics.Color;
+using Rect = Android.Graphics.Rect;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalleTo.Checkbox), typeof(ZalleTo.Droid.CheckboxRenderer))]
 
 namespace ZalleTo.Droid {
 	/// <summary>

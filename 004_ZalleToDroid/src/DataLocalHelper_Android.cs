@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using Android.Content;
 using SQLite.Net.Interop;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.DataLocalHelper_Android))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

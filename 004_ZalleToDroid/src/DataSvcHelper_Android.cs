@@ -3,6 +3,8 @@ using Android.Net;
 using Android.App;
 using Java.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.DataSvcHelper_Android))]
+
 namespace ZalleTo.Droid
 {
     public class DataSvcHelper_Android : Java.Lang.Object, IDataSvcHelper

@@ -20,6 +20,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Globalization;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
+using Activity = Android.App.Activity;
 
 namespace ZalleTo.Droid {
 	/// <summary>

@@ -20,7 +20,6 @@ using Android.Support.V4.App;
 using Android.Text;
 using Android.Text.Style;
 using static Android.Views.View;
-using Xamarin.Auth;
 using ZalleTo.Droid.Classes;
 
 

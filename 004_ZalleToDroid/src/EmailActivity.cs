@@ -8,7 +8,7 @@ using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Syvilin.Api;
+using ZalleTo;
 
 namespace ZalleTo.Droid
 {
@@ -97,7 +97,7 @@ namespace ZalleTo.Droid
 
             HideLoading();
 
-            if (response.status == Syvilin.Api.ResponseStatuses.Ok)
+            if (response.status == ResponseStatuses.Ok)
             {
                 // The local copy is updated only after the server accepts the change; the Ok
                 // result makes SubscriptionActivity show its confirmation.

@@ -10,6 +10,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Webkit;
+using View = Android.Views.View;
 
 namespace ZalleTo.Droid {
 	/// <summary>

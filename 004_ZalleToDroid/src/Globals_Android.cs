@@ -13,6 +13,8 @@ using Android.Support.V7.App;
 using Java.IO;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.Globals_Android))]
+
 namespace ZalleTo.Droid
 {
     public class Globals_Android : Java.Lang.Object, IGlobals

@@ -9,6 +9,8 @@ using Android.Support.V7.Widget;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalleTo.IconButton), typeof(ZalleTo.Droid.IconButtonRenderer))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

@@ -4,8 +4,7 @@ using Android.Webkit;
 using Android.Graphics;
 using Android.Views;
 using Android.Print;
-using ZalleTo.Helpers;
-using Xamarin.Auth;
+using ZalleTo.Droid.Helpers;
 
 
 namespace ZalleTo.Droid

@@ -8,6 +8,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using Xamarin.Forms.Platform.Android;
 using System.IO;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalleTo.MathPixFrame), typeof(ZalleTo.Droid.MathPixFrameRenderer))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

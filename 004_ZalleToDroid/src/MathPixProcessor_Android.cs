@@ -3,6 +3,8 @@ using Android.Graphics;
 using Java.IO;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.MathPixProcessor_Android))]
+
 namespace ZalleTo.Droid
 {
     public class MathPixProcessor_Android : Java.Lang.Object, IMathPixProcessor

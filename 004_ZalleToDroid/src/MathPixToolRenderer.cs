@@ -8,6 +8,8 @@ using Android.Runtime;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalleTo.MathPixTool), typeof(ZalleTo.Droid.MathPixToolRenderer))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

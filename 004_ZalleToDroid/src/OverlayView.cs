@@ -90,7 +90,7 @@ namespace ZalleTo.Droid
 			switch(Cut.Type)
 			{
 			case TutorialCut.Shape.Circle:
-			case TutorialCut.Shape.Oval:
+			case TutorialCut.Shape.Ellipse:
 				var x = Cut.Coords [0] + w / 2;
 				var y = Cut.Coords [1] + h / 2;
 				// The radius uses only the width, 20 percent larger, so a 100-wide target gets a

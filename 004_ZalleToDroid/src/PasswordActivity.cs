@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content.Res;
 
-using Microsoft.OnlineServices;
 using ZalleTo.Droid.Helpers;
 using Android.Util;
 

@@ -12,6 +12,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZalleTo.RadioButton), typeof(ZalleTo.Droid.RadioButtonRenderer))]
+
 namespace ZalleTo.Droid {
 	/// <summary>
 	/// Draws a filled circle over a transparent button. It is gray when unchecked, and in the

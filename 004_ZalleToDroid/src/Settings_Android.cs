@@ -1,5 +1,7 @@
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalleTo.Droid.Settings_Android))]
+
 namespace ZalleTo.Droid
 {
     /// <summary>

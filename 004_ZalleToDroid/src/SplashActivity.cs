@@ -15,7 +15,6 @@ using Android.Views.Animations;
 using Android.Content.PM;
 using Xamarin.Forms;
 using Plugin.Connectivity;
-using Microsoft.OnlineServices;
 using Android.Net;
 
 namespace ZalleTo.Droid

@@ -7,7 +7,7 @@ using Android.Content;
 using Android.Views;
 using Android.Support.Design.Widget;
 using Android.Widget;
-using Syvilin.Api;
+using ZalleTo;
 using ZalleTo.Droid.Classes;
 
 namespace ZalleTo.Droid
@@ -172,7 +172,7 @@ namespace ZalleTo.Droid
                 API.clearMessageHistory();
                 // The flag tells other screens to empty their displayed chat after the server
                 // history is cleared.
-                Syvilin.Api.Globals.ShouldClearChat = true;
+                Globals.ShouldClearChat = true;
                 dialog.Dismiss();
             });
             dialog = builder.Create();
@@ -181,13 +181,13 @@ namespace ZalleTo.Droid
 
         void HandleUpdateEmail(object sender, EventArgs e)
         {
-            Syvilin.Api.Globals.TrackEvent("account", "touch", "email", "");
+            Globals.TrackEvent("account", "touch", "email", "");
             NavigationHelper.StartActivityForResult(this, new Intent(this, typeof(EmailActivity)), (int)SubscriptionActivityResults.EmailUpdated);
         }
 
         void HandleUpdatePassword(object sender, EventArgs e)
         {
-            Syvilin.Api.Globals.TrackEvent("account", "touch", "password", "");
+            Globals.TrackEvent("account", "touch", "password", "");
             NavigationHelper.StartActivityForResult(this, new Intent(this, typeof(PasswordActivity)), (int)SubscriptionActivityResults.PasswordUpdated);
         }
 
@@ -203,12 +203,12 @@ namespace ZalleTo.Droid
 
         private void HandleSignout(object sender, EventArgs e)
         {
-            Syvilin.Api.Globals.TrackEvent("account", "touch", "signout", "");
+            Globals.TrackEvent("account", "touch", "signout", "");
             API.signOut();
             // Also ends the Facebook session so the next login does not silently reuse it;
             // ShouldLogOut tells other screens to reset.
             Xamarin.Facebook.Login.LoginManager.Instance.LogOut();
-            Syvilin.Api.Globals.ShouldLogOut = true;
+            Globals.ShouldLogOut = true;
             Snackbar.Make(clSnackbar, GetString(Resource.String.label_25), Snackbar.LengthLong)
                             .SetAction(GetString(Resource.String.dismiss), (View) => { }).Show();
             SetResult(Result.Ok);
@@ -238,7 +238,7 @@ namespace ZalleTo.Droid
                     NavigationHelper.StartActivity(this, openLink);
                     break;
                 default:
-                    openLink.SetData(Android.Net.Uri.Parse("https://www.solverapp.example/" + Syvilin.Api.Globals.GetCulture() + "/settings"));
+                    openLink.SetData(Android.Net.Uri.Parse("https://www.solverapp.example/" + Globals.GetCulture() + "/settings"));
                     NavigationHelper.StartActivity(this, openLink);
                     break;
             }

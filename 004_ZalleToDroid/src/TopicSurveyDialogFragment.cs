@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using Syvilin;
-using static ZalleTo.Globalization;
 
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 

@@ -248,8 +248,8 @@ namespace ZalleTo.Droid {
 			var displayHeight = (int)LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.HeightPixels) + 150;
 
 			// Tablets use the fixed dialog width, phones the full screen width in dp.
-			xform = new UpgradeForm(isFromCam2Soln: true, width: LayoutHelper.isTablet() ? LayoutHelper.dialogWidth : displayWidth,
-				height: displayHeight, transparent: false, viewAdAllowed: ViewAdAllowed);
+			xform = new UpgradeForm(isAndroid: true, screenWidth: LayoutHelper.isTablet() ? LayoutHelper.dialogWidth : displayWidth,
+				screenHeight: displayHeight, isIPhoneX: false, adAllowed: ViewAdAllowed);
 
             var stub = FindViewById<ViewStub>(Resource.Id.view_stub);
             stub.LayoutResource = Resource.Layout.layout_body_upgrade;

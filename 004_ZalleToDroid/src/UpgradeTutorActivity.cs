@@ -194,10 +194,10 @@ namespace ZalleTo.Droid
 
             UpdateDrawerToBackButton();
 
-            int formWidth = (int)Classes.LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.WidthPixels);
-            int formHeight = (int)Classes.LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.HeightPixels) + 100;
+            int formWidth = (int)LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.WidthPixels);
+            int formHeight = (int)LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.HeightPixels) + 100;
 
-            xform = new UpgradeTutorForm(subscribed: true, sales: false, width: LayoutHelper.isTablet() ? LayoutHelper.dialogWidth : formWidth, height: formHeight);
+            xform = new UpgradeTutorForm(isAndroid: true, isIpad: false, screenWidth: LayoutHelper.isTablet() ? LayoutHelper.dialogWidth : formWidth, screenHeight: formHeight);
 
             var viewStub = FindViewById<ViewStub>(Resource.Id.stubCreateAccount);
 
