@@ -91,7 +91,7 @@ namespace Ocr
             // ApplyContextInfo.
             if (_neighborTable != null)
             {
-                fullGraph.PruneProbabilityDictionaries();
+                fullGraph.PruneProbabilityDictionaries(0.05);
             }
 
             // Label edges are added before the word edges, so the word steps see any
@@ -174,7 +174,7 @@ namespace Ocr
                     prob *= e1.NeighborFormatItem.GetProbabilityDictionary()[e1.NeighborFormatItem.GetLabel()];
                     // Transition score from each character to the next, in the order the path
                     // runs.
-                    prob *= e2.GetExponentTransitionProbability(e1, e1.NeighborFormatItem.GetLabel(), e2.NeighborFormatItem.GetLabel(), pi);
+                    prob *= e2.GetExponentTransitionProbability(e1, e1.NeighborFormatItem.GetLabel(), e2.NeighborFormatItem.GetLabel(), pi, Edge.ExponentType.None);
                 }
 
                 prob *= x.Item2.Last().NeighborFormatItem.GetProbabilityDictionary()[

@@ -108,7 +108,7 @@ namespace Ocr.Parser
             // A monomial takes exponentiations until it meets a word or trig function name.
             // Without this stop it would absorb the tokens that start the next function or
             // separator.
-            var monomial = exponentiation.Until(word | trigFunctionName);
+            var monomial = exponentiation.Until(word | trigFunctionName, 1);
             monomial.Name = "monomial";
             ReferenceParser<string>.Register(monomial);
 
