@@ -19,7 +19,7 @@ namespace ZalleTo
         public static string accessToken = "";
         public static DateTime tokenExpiration = DateTime.MinValue;
         public const int tokenLength = 5;
-        public static HostType Host = HostType.Live;
+        public static HostType Host = Environment.GetEnvironmentVariable("ZALLETO_HOST") is string host ? (HostType)Enum.Parse(typeof(HostType), host) : HostType.Live;
         public static string DevIp = LocalIp.None;
         public const string ViewportPort = "3000";
         public const string ProxyPort = "8888";

@@ -208,7 +208,7 @@ namespace ZalleTo
 			this.Airplane.IsVisible = false;
 			this.Spinner.IsVisible = true;
 
-			var request = WebRequest.CreateHttp( "https://api.mathpix.com/v3/latex" );
+			var request = WebRequest.CreateHttp( Environment.GetEnvironmentVariable("ZALLETO_MATHPIX_URL") ?? "https://api.mathpix.com/v3/latex" );
 			request.Method = "POST";
 			request.ContentType = "application/json";
 			request.Headers["app_id"] = "YOUR_APP_ID";

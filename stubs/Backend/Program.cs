@@ -100,9 +100,11 @@ namespace Backend
             {
                 var b = await Body(r);
                 var email = (S(b, "email") ?? "").Trim();
-                var err = EmailError(email) ?? PasswordError(S(b, "password"));
+                // Each screen reads its own codes: these are the sign-up screen's.
+                var err = EmailError(email, MessageId.InvalidEmail, MessageId.InvalidEmail)
+                    ?? PasswordError(S(b, "password"), email, MessageId.InvalidPassN, MessageId.InvalidPassN, MessageId.InvalidPassLU, MessageId.TooSimplePassword);
                 if (err != null) return Fail(err.Value);
-                if (Store.UserByEmail(email) != null) return Fail(MessageId.ErrorEmailTaken);
+                if (Store.UserByEmail(email) != null) return Fail(MessageId.EmailAlreadyExists);
                 var u = Store.NewUser(email, S(b, "password"), S(b, "anonUserId"));
                 Store.NewSession(u);
                 return UserReply(u);
@@ -112,13 +114,15 @@ namespace Backend
             {
                 var b = await Body(r);
                 var email = (S(b, "email") ?? "").Trim();
-                if (email == "") return Fail(MessageId.ErrorEmailEmpty);
-                if (string.IsNullOrEmpty(S(b, "password"))) return Fail(MessageId.ErrorPasswordEmpty);
+                var err = EmailError(email, MessageId.InvalidEmail, MessageId.InvalidEmail);
+                if (err != null) return Fail(err.Value);
                 var u = Store.UserByEmail(email);
-                if (u == null) return Fail(MessageId.ErrorUserNotFound);
-                // An account made through Facebook or Google has no password to check.
-                if (string.IsNullOrEmpty(u.PasswordHash)) return Fail(MessageId.ErrorEmailIsFacbookUser);
-                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.ErrorPasswordIncorrect);
+                if (u == null) return Fail(MessageId.userNotFound);
+                // An account made through Facebook or Google has no password yet: the app sends
+                // the user on to forgot password to set one.
+                if (string.IsNullOrEmpty(u.PasswordHash)) return Reply(ResponseStatuses.Success, MessageId.ForgotPasswordAlreadyAuthenticated);
+                // The sign-in screen has one password label, shown for its password codes.
+                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.InvalidPassN);
                 Store.NewSession(u);
                 return UserReply(u);
             });
@@ -127,11 +131,11 @@ namespace Backend
             {
                 var b = await Body(r);
                 var email = (S(b, "email") ?? "").Trim();
-                var err = EmailError(email);
+                var err = EmailError(email, MessageId.InvalidEmail, MessageId.InvalidEmail);
                 if (err != null) return Fail(err.Value);
                 var u = Store.UserByEmail(email);
-                if (u == null) return Fail(MessageId.ErrorUserNotFound);
-                if (string.IsNullOrEmpty(u.PasswordHash)) return Fail(MessageId.ErrorEmailIsFacbookUser);
+                if (u == null) return Fail(MessageId.EmailNotFound);
+                if (u.FbId != 0 && string.IsNullOrEmpty(u.PasswordHash)) return Fail(MessageId.forgotPasswordSignInUsingFB);
                 // The reset mail is not sent from here: the request is kept as the mail to send.
                 Store.Add("forgotPassword", u.UserId.ToString(), u.AnonUserId, b.ToJsonString());
                 return Reply(ResponseStatuses.Success, MessageId.NotSet);
@@ -170,7 +174,7 @@ namespace Backend
                 var claims = GoogleClaims(S(b, "idToken"));
                 var googleId = S(b, "googleId");
                 var email = claims == null ? null : S(claims, "email");
-                if (claims == null || string.IsNullOrEmpty(googleId) || S(claims, "sub") != googleId || string.IsNullOrEmpty(email)) return Fail(MessageId.ErrorInvalidGoogleAccessToken);
+                if (claims == null || string.IsNullOrEmpty(googleId) || S(claims, "sub") != googleId || string.IsNullOrEmpty(email)) return Fail(MessageId.authRequired);
                 var u = Store.UserByGoogle(googleId) ?? Store.UserByEmail(email) ?? Store.NewUser(email, null, S(b, "anonUserId"));
                 u.GoogleId = googleId;
                 Store.NewSession(u);
@@ -186,7 +190,7 @@ namespace Backend
                 if (!string.IsNullOrEmpty(S(b, "googleId")))
                 {
                     var claims = GoogleClaims(S(b, "googleIdToken"));
-                    if (claims == null || S(claims, "sub") != S(b, "googleId")) return Fail(MessageId.ErrorInvalidGoogleAccessToken);
+                    if (claims == null || S(claims, "sub") != S(b, "googleId")) return Fail(MessageId.AccountInfoInvalid);
                     email = S(claims, "email") ?? "";
                     u.GoogleId = S(b, "googleId");
                 }
@@ -194,20 +198,20 @@ namespace Backend
                 {
                     // fbId carries the Facebook access token the app got at sign-in.
                     var f = Store.FbUserByToken(S(b, "fbId"));
-                    if (f == null) return Fail(MessageId.ErrorCredentialsInvalid);
+                    if (f == null) return Fail(MessageId.AccountInfoInvalid);
                     email = f.Email ?? "";
                     u.FbId = f.Id;
                 }
                 else
                 {
-                    var perr = PasswordError(S(b, "password"));
+                    var perr = PasswordError(S(b, "password"), email, MessageId.PasswordEmpty, MessageId.PasswordNewInvalid, MessageId.PasswordNewInvalid, MessageId.PasswordSimple);
                     if (perr != null) return Fail(perr.Value);
                     u.PasswordHash = Store.Hash(S(b, "password"));
                 }
-                var err = EmailError(email);
+                var err = EmailError(email, MessageId.EmailInvalid, MessageId.EmailInvalidSimple);
                 if (err != null) return Fail(err.Value);
                 var other = Store.UserByEmail(email);
-                if (other != null && other.UserId != u.UserId) return Fail(MessageId.ErrorEmailTaken);
+                if (other != null && other.UserId != u.UserId) return Fail(MessageId.EmailTaken);
                 u.Email = email.ToLowerInvariant();
                 Store.NewSession(u);
                 return UserReply(u);
@@ -219,11 +223,11 @@ namespace Backend
                 var u = Session(r, I(b, "userid"));
                 if (u == null) return Expired();
                 var email = (S(b, "email") ?? "").Trim();
-                var err = EmailError(email);
+                var err = EmailError(email, MessageId.E011_108, MessageId.E011_108);
                 if (err != null) return Fail(err.Value);
-                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.ErrorPasswordIncorrect);
-                if (string.Equals(email, u.Email, StringComparison.OrdinalIgnoreCase)) return Fail(MessageId.ErrorEmailUnchanged);
-                if (Store.UserByEmail(email) != null) return Fail(MessageId.ErrorEmailTaken);
+                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.E021_105);
+                if (string.Equals(email, u.Email, StringComparison.OrdinalIgnoreCase)) return Fail(MessageId.E012_110);
+                if (Store.UserByEmail(email) != null) return Fail(MessageId.E011_107);
                 u.Email = email.ToLowerInvariant();
                 Store.Save(u);
                 return UserReply(u);
@@ -234,10 +238,10 @@ namespace Backend
                 var b = await Body(r);
                 var u = Session(r, I(b, "userid"));
                 if (u == null) return Expired();
-                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.ErrorPasswordIncorrect);
-                var err = PasswordError(S(b, "newpassword"));
+                if (!Store.Verify(S(b, "password"), u.PasswordHash)) return Fail(MessageId.PasswordIncorrect);
+                var err = PasswordError(S(b, "newpassword"), u.Email, MessageId.PasswordInvalidNew, MessageId.PasswordInvalidNew, MessageId.PasswordInvalidNew, MessageId.PasswordInvalidSimple);
                 if (err != null) return Fail(err.Value);
-                if (S(b, "newpassword") != S(b, "newpasswordcheck")) return Fail(MessageId.ErrorPasswordMismatch);
+                if (S(b, "newpassword") != S(b, "newpasswordcheck")) return Fail(MessageId.PasswordCheckMismatch);
                 u.PasswordHash = Store.Hash(S(b, "newpassword"));
                 Store.Save(u);
                 return UserReply(u);
@@ -256,33 +260,30 @@ namespace Backend
             app.MapPost("/localapiuser/subscribeApps/", async (HttpRequest r) => Subscribe(r, await Body(r), "subscribeApps"));
             app.MapPost("/localapiuser/subscribeAppsAnonymous/", async (HttpRequest r) => Subscribe(r, await Body(r), "subscribeAppsAnonymous"));
 
-            // 004's own calls; which service base they go under is set by ApiClient.Service.
-            foreach (var prefix in new[] { "/", "/localapi/", "/localapiuser/" })
+            // 004's own calls (ApiClient.Service subscriptions, Api and Syvilin are ApiUser).
+            app.MapPost("/localapiuser/getAppReviewClick/", async (HttpRequest r) =>
             {
-                app.MapPost(prefix + "getAppReviewClick/", async (HttpRequest r) =>
-                {
-                    var u = Session(r, I(await Body(r), "userId"));
-                    return u == null ? Expired() : Reply(ResponseStatuses.Success, MessageId.NotSet, new { Clicked = u.AppReviewClicked });
-                });
-                app.MapPost(prefix + "clickAppReview/", async (HttpRequest r) =>
-                {
-                    var u = Session(r, I(await Body(r), "userId"));
-                    if (u == null) return Expired();
-                    u.AppReviewClicked = true;
-                    Store.Save(u);
-                    return Reply(ResponseStatuses.Success, MessageId.NotSet, new { Clicked = true });
-                });
-                app.MapPost(prefix + "cancelGoogleSubscriptionFromAppAuth", async (HttpRequest r) =>
-                {
-                    var b = await Body(r);
-                    var u = Session(r, b.ContainsKey("subscriberId") ? I(b, "subscriberId") : I(b, "userId"));
-                    if (u == null) return Expired();
-                    Store.Add("cancelGoogleSubscription", u.UserId.ToString(), u.AnonUserId, b.ToJsonString());
-                    if ((SubscriptionSources)u.SubSource == SubscriptionSources.GooglePlay && u.SubStatus == (int)SubscriptionStatus.Active) u.SubStatus = (int)SubscriptionStatus.Cancelled;
-                    Store.Save(u);
-                    return Reply(ResponseStatuses.Success, MessageId.NotSet);
-                });
-            }
+                var u = Session(r, I(await Body(r), "userId"));
+                return u == null ? Expired() : Reply(ResponseStatuses.Success, MessageId.NotSet, new { Clicked = u.AppReviewClicked });
+            });
+            app.MapPost("/localapiuser/clickAppReview/", async (HttpRequest r) =>
+            {
+                var u = Session(r, I(await Body(r), "userId"));
+                if (u == null) return Expired();
+                u.AppReviewClicked = true;
+                Store.Save(u);
+                return Reply(ResponseStatuses.Success, MessageId.NotSet, new { Clicked = true });
+            });
+            app.MapPost("/localapiuser/cancelGoogleSubscriptionFromAppAuth", async (HttpRequest r) =>
+            {
+                var b = await Body(r);
+                var u = Session(r, b.ContainsKey("subscriberId") ? I(b, "subscriberId") : I(b, "userId"));
+                if (u == null) return Expired();
+                Store.Add("cancelGoogleSubscription", u.UserId.ToString(), u.AnonUserId, b.ToJsonString());
+                if ((SubscriptionSources)u.SubSource == SubscriptionSources.GooglePlay && u.SubStatus == (int)SubscriptionStatus.Active) u.SubStatus = (int)SubscriptionStatus.Cancelled;
+                Store.Save(u);
+                return Reply(ResponseStatuses.Success, MessageId.NotSet);
+            });
 
             app.MapPost("/localdata/clearMessageHistory/", async (HttpRequest r) =>
             {
@@ -393,19 +394,21 @@ namespace Backend
             return u;
         }
 
-        static MessageId? EmailError(string email)
+        static MessageId? EmailError(string email, MessageId empty, MessageId invalid)
         {
-            if (string.IsNullOrEmpty(email)) return MessageId.ErrorEmailEmpty;
-            if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) return MessageId.ErrorEmailInvalid;
+            if (string.IsNullOrEmpty(email)) return empty;
+            if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) return invalid;
             return null;
         }
 
-        static MessageId? PasswordError(string password)
+        /// <summary>A password needs six characters with a digit and a letter, and must not hold the email's name.</summary>
+        static MessageId? PasswordError(string password, string email, MessageId empty, MessageId number, MessageId letter, MessageId simple)
         {
-            if (string.IsNullOrEmpty(password)) return MessageId.ErrorPasswordEmpty;
-            if (password.Length < 6) return MessageId.ErrorPasswordShort;
-            // Too simple: letters only or digits only.
-            if (password.All(char.IsLetter) || password.All(char.IsDigit)) return MessageId.ErrorPasswordSimple;
+            if (string.IsNullOrEmpty(password)) return empty;
+            if (password.Length < 6 || !password.Any(char.IsDigit)) return number;
+            if (!password.Any(char.IsLetter)) return letter;
+            var name = (email ?? "").Split('@')[0];
+            if (name.Length >= 3 && password.Contains(name, StringComparison.OrdinalIgnoreCase)) return simple;
             return null;
         }
 
