@@ -41,6 +41,12 @@ namespace Android.Runtime
         }
     }
 
+    /// <summary>Called by the generated Resource class; the ids there are final, so there is nothing to update.</summary>
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues() { }
+    }
+
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 
