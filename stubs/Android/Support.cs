@@ -288,6 +288,8 @@ namespace Android.Support.V4.Widget
         public virtual void CloseDrawer(Android.Views.View drawer) { CloseDrawer(0); }
         public virtual void CloseDrawers() { CloseDrawer(0); }
 
+        internal override ViewGroup.LayoutParams MakeLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }

@@ -288,6 +288,9 @@ namespace Android.Views
         public virtual View GetChildAt(int index) { return index >= 0 && index < children.Count ? children[index] : null; }
         public virtual int IndexOfChild(View child) { return children.IndexOf(child); }
 
+        /// <summary>The layout params of this group's kind (a parent gives its children its own LayoutParams class).</summary>
+        internal virtual LayoutParams MakeLayoutParams(int width, int height) { return new MarginLayoutParams(width, height); }
+
         public virtual void AddView(View child) { AddView(child, -1); }
         public virtual void AddView(View child, LayoutParams p) { child.LayoutParameters = p; AddView(child, -1); }
         public virtual void AddView(View child, int width, int height) { AddView(child, new LayoutParams(width, height)); }
@@ -296,6 +299,7 @@ namespace Android.Views
         {
             if (child.parent != null) throw new IllegalStateException("The specified child already has a parent.");
             if (index < 0 || index > children.Count) index = children.Count;
+            if (child.LayoutParameters == null) child.LayoutParameters = MakeLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
             children.Insert(index, child);
             child.parent = this;
         }
@@ -388,7 +392,7 @@ namespace Android.Views
             if (InflatedId != NoId) view.Id = InflatedId;
             int index = group.IndexOfChild(this);
             group.RemoveView(this);
-            if (LayoutParameters != null && view.LayoutParameters == null) view.LayoutParameters = LayoutParameters;
+            if (LayoutParameters != null) view.LayoutParameters = LayoutParameters;
             group.AddView(view, index);
             return view;
         }
@@ -544,7 +548,7 @@ namespace Android.Views
 
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var view = AndroidHost.Inflater.Inflate(context, resource);
+            var view = AndroidHost.Inflater.Inflate(context, resource, root);
             if (root != null && attachToRoot)
             {
                 root.AddView(view);

@@ -146,6 +146,8 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
 
+        internal override ViewGroup.LayoutParams MakeLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
@@ -174,6 +176,8 @@ namespace Android.Widget
 
         public virtual Orientation Orientation { get; set; }
 
+        internal override ViewGroup.LayoutParams MakeLayoutParams(int width, int height) { return new LayoutParams(width, height); }
+
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
@@ -195,6 +199,8 @@ namespace Android.Widget
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
+
+        internal override ViewGroup.LayoutParams MakeLayoutParams(int width, int height) { return new LayoutParams(width, height); }
 
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {

@@ -29,7 +29,7 @@ namespace Android.Runtime
         public ResourceTable Table { get { return table; } }
 
         /// <summary>Builds the layout with this id; the framework's simple list and spinner items are a TextView (android:text1).</summary>
-        public View Inflate(Context context, int layoutId)
+        public View Inflate(Context context, int layoutId, ViewGroup parent = null)
         {
             if (layoutId == Android.Resource.Layout.SimpleListItem1 || layoutId == Android.Resource.Layout.SimpleSpinnerItem
                 || layoutId == Android.Resource.Layout.SimpleSpinnerDropDownItem)
@@ -38,29 +38,29 @@ namespace Android.Runtime
             if (name == null) throw new Android.Content.Res.Resources.NotFoundException("layout resource ID #0x" + layoutId.ToString("x"));
             var path = Path.Combine(table.ResourcesDir, "layout", name + ".xml");
             if (!File.Exists(path)) throw new Android.Content.Res.Resources.NotFoundException("layout/" + name + ".xml");
-            return Build(context, XDocument.Load(path).Root);
+            return Build(context, XDocument.Load(path).Root, parent);
         }
 
-        View Build(Context context, XElement e)
+        View Build(Context context, XElement e, ViewGroup parent)
         {
             var attrs = new XmlAttributeSet(e, table);
             string tag = e.Name.LocalName;
             View view;
             if (tag == "include")
             {
-                view = Inflate(context, table.IdOf("layout", Ref(attrs.GetAttributeValue("layout")), false));
+                view = Inflate(context, table.IdOf("layout", Ref(attrs.GetAttributeValue("layout")), false), parent);
                 ApplyId(view, attrs);
-                ApplyCommon(view, attrs);
+                ApplyCommon(view, attrs, parent);
                 return view;
             }
             if (tag == "merge" || tag == "fragment") view = new FrameLayout(context, attrs);
             else view = Create(tag == "view" ? attrs.GetAttributeValue("class") : tag, context, attrs);
 
             ApplyId(view, attrs);
-            ApplyCommon(view, attrs);
+            ApplyCommon(view, attrs, parent);
             if (view is ViewGroup group && !(view is AdapterView))
                 foreach (var child in e.Elements())
-                    group.AddView(Build(context, child));
+                    group.AddView(Build(context, child, group));
             return view;
         }
 
@@ -84,10 +84,11 @@ namespace Android.Runtime
             return string.Concat(name.Split('_').Select(p => p.Length == 0 ? p : char.ToUpperInvariant(p[0]) + p.Substring(1)));
         }
 
-        void ApplyCommon(View view, XmlAttributeSet attrs)
+        void ApplyCommon(View view, XmlAttributeSet attrs, ViewGroup parent)
         {
             int w = Dimension(attrs.GetAttributeValue("layout_width")), h = Dimension(attrs.GetAttributeValue("layout_height"));
-            if (attrs.GetAttributeValue("layout_width") != null) view.LayoutParameters = new ViewGroup.LayoutParams(w, h);
+            if (attrs.GetAttributeValue("layout_width") != null)
+                view.LayoutParameters = parent == null ? new ViewGroup.LayoutParams(w, h) : parent.MakeLayoutParams(w, h);
             switch (attrs.GetAttributeValue("visibility"))
             {
                 case "gone": view.Visibility = ViewStates.Gone; break;
