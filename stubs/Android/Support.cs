@@ -269,20 +269,27 @@ namespace Android.Support.V4.Widget
         public virtual bool IsDrawerOpen(int gravity) { return open; }
         public virtual bool IsDrawerOpen(Android.Views.View drawer) { return open; }
 
+        /// <summary>The drawer slides open: it counts as open once the slide ends, at once on the UI queue.</summary>
         public virtual void OpenDrawer(int gravity)
         {
-            if (open) return;
-            open = true;
-            foreach (var l in listeners.ToList()) l.OnDrawerOpened(Drawer);
+            AndroidHost.Post(() =>
+            {
+                if (open) return;
+                open = true;
+                foreach (var l in listeners.ToList()) l.OnDrawerOpened(Drawer);
+            });
         }
 
         public virtual void OpenDrawer(Android.Views.View drawer) { OpenDrawer(0); }
 
         public virtual void CloseDrawer(int gravity)
         {
-            if (!open) return;
-            open = false;
-            foreach (var l in listeners.ToList()) l.OnDrawerClosed(Drawer);
+            AndroidHost.Post(() =>
+            {
+                if (!open) return;
+                open = false;
+                foreach (var l in listeners.ToList()) l.OnDrawerClosed(Drawer);
+            });
         }
 
         public virtual void CloseDrawer(Android.Views.View drawer) { CloseDrawer(0); }

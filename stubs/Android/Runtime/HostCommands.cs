@@ -339,7 +339,8 @@ namespace Android.Runtime
         /// <summary>The page calls the app: the [Export]ed method of a JavaScript interface of a shown web view, off the UI thread.</summary>
         public static string Js(string method, string[] args)
         {
-            var webViews = Roots().SelectMany(Shown).OfType<WebView>().Concat(Roots().SelectMany(r => AndroidHost.Find<WebView>(r))).Distinct();
+            var roots = new[] { AndroidHost.CurrentDialog?.contentView, AndroidHost.CurrentActivity?.contentView };
+            var webViews = roots.SelectMany(r => Shown(r)).OfType<WebView>().Concat(roots.SelectMany(r => AndroidHost.Find<WebView>(r))).Distinct();
             foreach (var web in webViews)
                 foreach (var target in web.Interfaces.Values)
                 {
