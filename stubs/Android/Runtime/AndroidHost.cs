@@ -106,7 +106,6 @@ namespace Android.Runtime
             }
             CurrentSnackbar = null;
             Exited = false;
-            Online = true;
             cameraFrame = null;
         }
 
