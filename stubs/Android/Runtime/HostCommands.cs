@@ -355,7 +355,7 @@ namespace Android.Runtime
                     AndroidHost.RunInBackground(() =>
                     {
                         try { m.Invoke(target, values); }
-                        catch (TargetInvocationException e) { AndroidHost.Record("crash", e.InnerException?.GetType().Name + ": " + e.InnerException?.Message); }
+                        catch (TargetInvocationException e) { AndroidHost.Record("crash", e.InnerException?.GetType().Name + ": " + e.InnerException?.Message + "\n" + e.InnerException?.StackTrace); }
                         return System.Threading.Tasks.Task.CompletedTask;
                     });
                     return "ok";
