@@ -6,6 +6,7 @@ namespace Ocr
 {
     /// <summary>
     /// An integral sign with its lower and upper limits.
+    /// A compound box has no reading of its own: its dictionary is empty, not null.
     /// </summary>
     public class DefiniteIntegralBox : Box
     {
@@ -19,6 +20,7 @@ namespace Ocr
             IntegralSign = integralSign;
             LowerLimitBox = lower;
             UpperLimitBox = upper;
+            ProbabilityDictionary = new Dictionary<string, double>();
         }
 
         private static Tuple<int, int, int, int> GetBounds(Box integralSign, ExpressionBox lower, ExpressionBox upper)

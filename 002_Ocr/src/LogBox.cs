@@ -5,6 +5,7 @@ namespace Ocr
 {
     /// <summary>
     /// The letters of "log" and the argument that follows them.
+    /// A compound box has no reading of its own: its dictionary is empty, not null.
     /// </summary>
     public class LogBox : Box
     {
@@ -18,6 +19,7 @@ namespace Ocr
         {
             LogBoxes = letters;
             _argument = argument;
+            ProbabilityDictionary = new Dictionary<string, double>();
         }
 
         public override IEnumerator<ConnectedComponentBox> GetEnumerator()

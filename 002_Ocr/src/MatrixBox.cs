@@ -6,6 +6,7 @@ namespace Ocr
 {
     /// <summary>
     /// A matrix between two bars: rows of cells, each cell a run of character boxes.
+    /// A compound box has no reading of its own: its dictionary is empty, not null.
     /// </summary>
     public class MatrixBox : Box
     {
@@ -19,6 +20,7 @@ namespace Ocr
             _leftBar = leftBar;
             _rightBar = rightBar;
             _rows = rows;
+            ProbabilityDictionary = new Dictionary<string, double>();
         }
 
         private static Tuple<int, int, int, int> GetBounds(Box leftBar, Box rightBar, List<List<List<CharacterBox>>> rows)

@@ -6,6 +6,7 @@ namespace Ocr
 {
     /// <summary>
     /// A system of equations, top to bottom, optionally opened by a brace.
+    /// A compound box has no reading of its own: its dictionary is empty, not null.
     /// </summary>
     public class SystemBox : Box
     {
@@ -22,6 +23,7 @@ namespace Ocr
         {
             _brace = brace;
             Equations = equations.OrderBy(x => x.Top).ToList();
+            ProbabilityDictionary = new Dictionary<string, double>();
         }
 
         private static Tuple<int, int, int, int> GetBounds(Box brace, IEnumerable<Box> equations)
