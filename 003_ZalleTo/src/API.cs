@@ -1,4 +1,3 @@
-using Plugin.Connectivity;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -20,7 +19,7 @@ namespace ZalleTo
         public static string accessToken = "";
         public static DateTime tokenExpiration = DateTime.MinValue;
         public const int tokenLength = 5;
-        public static HostType Host = HostType.Live;
+        public static HostType Host = Environment.GetEnvironmentVariable("ZALLETO_HOST") is string host ? (HostType)Enum.Parse(typeof(HostType), host) : HostType.Live;
         public static string DevIp = LocalIp.None;
         public const string ViewportPort = "3000";
         public const string ProxyPort = "8888";
@@ -853,16 +852,16 @@ namespace ZalleTo
             });
         }
 
-        public static GetCreditInfoForUserResponse GetCreditsForUser(getCreditsForUserRequest data)
+        public static getCreditsForUserResponse GetCreditsForUser(getCreditsForUserRequest data)
         {
-            var res = new GetCreditInfoForUserResponse();
+            var res = new getCreditsForUserResponse();
             var userState = UserStateDTO.getLocal();
             try
             {
                 var apiClient = new ApiClient(ApiClient.Service.ApiUser, ApiClient.Endpoint.GetCreditsForUser, data, retryonfail:false);
                 var result = apiClient.Invoke();
 
-                res = JsonConvert.DeserializeObject<GetCreditInfoForUserResponse>(result);
+                res = JsonConvert.DeserializeObject<getCreditsForUserResponse>(result);
             }
             catch (Exception ex)
             {
