@@ -1,7 +1,7 @@
 // Stand-in of the product's backend (token, api, apiuser, solver, topics, data and log services)
 // and of the web pages the app posts to (chat, graph subject, steps, graph, definition), on the
 // loopback ports that ApiClient's HostLocal names. It also stands in for the Facebook Graph profile
-// call. Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
+// call and for MathPix's v3/latex (the picture read with 002_Ocr). Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,10 +11,14 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using Ocr;
+using Ocr.Parser;
+using SkiaSharp;
 using ZalleTo;
 
 namespace Backend
@@ -63,7 +67,7 @@ namespace Backend
             app.Use(async (ctx, next) =>
             {
                 var path = ctx.Request.Path.Value ?? "";
-                var open = path == "/GetOAuthToken" || path.StartsWith("/Apps") && path != "/AppsLog" || path.StartsWith("/facebook/") || path.StartsWith("/RequestFbProfile");
+                var open = path == "/GetOAuthToken" || path.StartsWith("/Apps") && path != "/AppsLog" || path.StartsWith("/facebook/") || path.StartsWith("/RequestFbProfile") || path == "/v3/latex";
                 var auth = ctx.Request.Headers.Authorization.ToString();
                 if (!open && !(auth.StartsWith("Bearer ") && Store.AppTokenValid(auth.Substring(7))))
                 {
@@ -374,7 +378,54 @@ namespace Backend
                 var id = (S(Parse(raw), "definitionId") ?? "").ToLowerInvariant();
                 return Page("Definition", raw, "<p id=\"definition\">" + WebUtility.HtmlEncode(glossary.ContainsKey(id) ? S(glossary, id) : "No definition found.") + "</p>");
             });
+
+            // MathPix: the picture comes as a data URL with the app's app_id and app_key headers. A
+            // picture that reads as nothing answers without asciimath, which the app takes as not read.
+            app.MapPost("/v3/latex", async (HttpRequest r) =>
+            {
+                if (string.IsNullOrEmpty(r.Headers["app_id"]) || string.IsNullOrEmpty(r.Headers["app_key"])) return Results.StatusCode(401);
+                var (asciimath, confidence) = ReadMath(S(await Body(r), "src") ?? "");
+                if (asciimath == "") return Results.Json(new { error = "No math found in the image", asciimath, latex_confidence = 0m }, Exact);
+                return Results.Json(new { asciimath, latex_confidence = confidence }, Exact);
+            });
             return app;
+        }
+
+        /// <summary>
+        /// Reads the picture of a data URL as 004's OcrHelper does: 8-bit grey, rotation 0, FindMath
+        /// with a 10 s limit, any failure (a picture that does not decode included) reading as nothing.
+        /// The confidence is the least probability of a read symbol.
+        /// </summary>
+        static (string, decimal) ReadMath(string src)
+        {
+            try
+            {
+                var image = Convert.FromBase64String(src.Substring(src.IndexOf(',') + 1));
+                int width, height;
+                byte[] gray;
+                using (var decoded = SKBitmap.Decode(image))
+                {
+                    width = decoded.Width;
+                    height = decoded.Height;
+                    using (var grey = new SKBitmap(new SKImageInfo(width, height, SKColorType.Gray8, SKAlphaType.Opaque)))
+                    using (var canvas = new SKCanvas(grey))
+                    {
+                        canvas.Clear(SKColors.White);
+                        canvas.DrawBitmap(decoded, 0, 0);
+                        gray = grey.Bytes;
+                    }
+                }
+                var page = new PageImage(gray, width, height, new RecognitionEngine(), 0, false);
+                var items = page.FindMath(new CancellationTokenSource(10000).Token);
+                var asciimath = NeighborFormatParser.AsciiMath(string.Join(" ", items.Select(x => x.GetLabel()))) ?? "";
+                if (asciimath == "") return ("", 0);
+                // Markers (start, end) carry no probabilities of their own.
+                return (asciimath, (decimal)items.Min(x => x.GetProbabilityDictionary() != null && x.GetProbabilityDictionary().TryGetValue(x.GetLabel(), out var p) ? p : 1.0));
+            }
+            catch (Exception)
+            {
+                return ("", 0);
+            }
         }
 
         static IResult Subscribe(HttpRequest r, JsonObject b, string kind)
