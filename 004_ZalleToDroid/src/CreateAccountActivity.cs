@@ -395,14 +395,14 @@ namespace ZalleTo.Droid
 			if (string.IsNullOrEmpty(txtEmail.Text))
 			{
 				HideLoading();
-				HandleFailure(MessageId.EmailInvalid);
+				HandleFailure((int)MessageId.EmailInvalid);
 
 				return false;
 			}
 			if (string.IsNullOrEmpty(txtPassword.Text))
 			{
 				HideLoading();
-				HandleFailure(MessageId.PasswordEmpty);
+				HandleFailure((int)MessageId.PasswordEmpty);
 
 				valid = false;
 			}
