@@ -124,7 +124,8 @@ namespace Android.App
         public virtual void SetContentView(int layoutResID) { SetContentView(LayoutInflater.Inflate(layoutResID, null)); }
         public virtual void SetContentView(View view) { contentView = view; Window.SetContent(view); }
 
-        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        // As on Android, base.OnCreate tells the application's lifecycle callbacks (so the app's code after it sees them).
+        protected virtual void OnCreate(Bundle savedInstanceState) { AndroidHost.Callbacks(c => c.OnActivityCreated(this, savedInstanceState)); }
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
         protected virtual void OnResume() { }

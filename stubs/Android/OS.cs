@@ -82,7 +82,7 @@ namespace Android.OS
     {
         public static string DirectoryPictures { get { return "Pictures"; } }
 
-        /// <summary>The host's external storage is a folder under the machine's temp folder.</summary>
+        /// <summary>The host's external storage is the device's storage folder (AndroidHost.StorageRoot).</summary>
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
             var dir = System.IO.Path.Combine(AndroidHost.StorageRoot, type);

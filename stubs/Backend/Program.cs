@@ -40,8 +40,9 @@ namespace Backend
             {
                 if (started == null)
                 {
-                    started = Build(new string[0], dbPath);
-                    started.StartAsync().Wait();
+                    var app = Build(new string[0], dbPath);
+                    app.StartAsync().Wait();
+                    started = app;
                 }
                 return started;
             }

@@ -71,14 +71,20 @@ namespace Android.Runtime
             DiagnosticListener.AllListeners.Subscribe(new HttpWatcher());
         }
 
-        /// <summary>Creates the app's [Application] (OnCreate) and starts its MainLauncher activity; runs the UI queue until idle.</summary>
-        public static void Start(Assembly appAssembly, string root = null)
+        /// <summary>
+        /// Creates the app's [Application] (OnCreate) and starts its MainLauncher activity; runs the UI queue until idle.
+        /// storage is the device's storage, kept between starts (ZALLETO_DATA, else the temp folder's zalleto-android):
+        /// its files/ folder is the app's own (HOME, as Xamarin.Android sets it, so Environment.SpecialFolder.Personal),
+        /// the rest is the external storage. A fresh folder is a fresh install.
+        /// </summary>
+        public static void Start(Assembly appAssembly, string root = null, string storage = null)
         {
             Reset();
             AppAssembly = appAssembly;
             Root = root ?? Environment.GetEnvironmentVariable("ZALLETO_ROOT") ?? FindRoot();
-            StorageRoot = Path.Combine(Path.GetTempPath(), "zalleto-android-" + Process.GetCurrentProcess().Id);
-            Directory.CreateDirectory(StorageRoot);
+            StorageRoot = storage ?? Environment.GetEnvironmentVariable("ZALLETO_DATA") ?? Path.Combine(Path.GetTempPath(), "zalleto-android");
+            Directory.CreateDirectory(Path.Combine(StorageRoot, "files"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(StorageRoot, "files"));
             var table = new ResourceTable(appAssembly, Path.Combine(AppFolder, "Resources"));
             Resources = new Resources(table);
             Assets = new AssetManager(Path.Combine(AppFolder, "Assets"));
@@ -238,7 +244,6 @@ namespace Android.Runtime
             };
             lock (gate) stack.Add(record);
             activity.PerformCreate(null);
-            Callbacks(c => c.OnActivityCreated(activity, null));
             if (activity.finishing) return;
             activity.PerformStart();
             Callbacks(c => c.OnActivityStarted(activity));
@@ -284,7 +289,7 @@ namespace Android.Runtime
             Callbacks(c => c.OnActivityDestroyed(r.Activity));
         }
 
-        static void Callbacks(Action<Application.IActivityLifecycleCallbacks> call)
+        internal static void Callbacks(Action<Application.IActivityLifecycleCallbacks> call)
         {
             if (Application == null) return;
             foreach (var c in Application.lifecycleCallbacks.ToList()) call(c);

@@ -1,7 +1,6 @@
 extern alias backend;
 using System;
 using System.IO;
-using System.Reflection;
 using Xamarin.Forms;
 using Xunit;
 using ZalleTo;
@@ -40,8 +39,8 @@ namespace ZalleTo.Tests.Backend
         public ApiInitTests()
         {
             backend::Backend.Server.Start(Path.Combine(Path.GetTempPath(), "zalleto-backend-" + Guid.NewGuid() + ".db"));
-            // What Forms.Init would do on the device: the platform's services are the ones registered here.
-            typeof(DependencyService).GetField("s_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            // Forms.Init as on the device (the host's); the platform's services are then the ones registered here.
+            Forms.Init(null, null);
             DependencyService.Register<IGlobals, Platform>();
             DependencyService.Register<ISettings, Platform>();
             DependencyService.Register<IDataSvcHelper, Platform>();

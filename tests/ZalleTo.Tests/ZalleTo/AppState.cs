@@ -34,14 +34,15 @@ namespace ZalleTo.Tests.Shared
                 {
                     Device.PlatformServices = new PlainPlatformServices();
                 }
-                DependencyService.Register<ISettings, FileSettings>();
-                DependencyService.Register<IGlobals, PlainGlobals>();
-                DependencyService.Register<IDataSvcHelper, SwitchedDataSvc>();
-                DependencyService.Register<IChatClient, RecordingChatClient>();
-                API.Host = HostType.Local;
-                Config.Set("host", HostType.Local.ToString());
                 started = true;
             }
+            // Each time: the app's tests (tests/ZalleTo.Tests/Droid) register the app's own in between.
+            DependencyService.Register<ISettings, FileSettings>();
+            DependencyService.Register<IGlobals, PlainGlobals>();
+            DependencyService.Register<IDataSvcHelper, SwitchedDataSvc>();
+            DependencyService.Register<IChatClient, RecordingChatClient>();
+            API.Host = HostType.Local;
+            Config.Set("host", HostType.Local.ToString());
             var db = DataLocalHelper.GetConnection();
             db.DeleteAll<UserStateLocal>();
             db.DeleteAll<SyvilinUserLocal>();
