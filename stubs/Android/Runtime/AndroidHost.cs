@@ -74,8 +74,8 @@ namespace Android.Runtime
         /// <summary>
         /// Creates the app's [Application] (OnCreate) and starts its MainLauncher activity; runs the UI queue until idle.
         /// storage is the device's storage, kept between starts (ZALLETO_DATA, else the temp folder's zalleto-android):
-        /// its files/ folder is the app's own (HOME, as Xamarin.Android sets it, so Environment.SpecialFolder.Personal),
-        /// the rest is the external storage. A fresh folder is a fresh install.
+        /// its data/ folder is the app's own (HOME, as Xamarin.Android sets it; Environment.SpecialFolder.Personal is
+        /// data/Documents here, as .NET on Linux has it), the rest is the external storage. A fresh folder is a fresh install.
         /// </summary>
         public static void Start(Assembly appAssembly, string root = null, string storage = null)
         {
@@ -83,8 +83,8 @@ namespace Android.Runtime
             AppAssembly = appAssembly;
             Root = root ?? Environment.GetEnvironmentVariable("ZALLETO_ROOT") ?? FindRoot();
             StorageRoot = storage ?? Environment.GetEnvironmentVariable("ZALLETO_DATA") ?? Path.Combine(Path.GetTempPath(), "zalleto-android");
-            Directory.CreateDirectory(Path.Combine(StorageRoot, "files"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(StorageRoot, "files"));
+            Directory.CreateDirectory(Path.Combine(StorageRoot, "data", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(StorageRoot, "data"));
             var table = new ResourceTable(appAssembly, Path.Combine(AppFolder, "Resources"));
             Resources = new Resources(table);
             Assets = new AssetManager(Path.Combine(AppFolder, "Assets"));

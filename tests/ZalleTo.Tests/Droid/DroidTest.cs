@@ -39,6 +39,7 @@ namespace ZalleTo.Tests.Droid
         static readonly Type[] Fresh = { typeof(Globals), typeof(Globals_Android), typeof(AdHelper) };
 
         static Tuple<FieldInfo, object>[] statics;
+        static string storage;
 
         /// <summary>Starts the app on a new device and lets it settle; gives the first screen.</summary>
         protected static string Launch(bool online = true, params string[] config)
@@ -51,9 +52,10 @@ namespace ZalleTo.Tests.Droid
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => Tuple.Create(f, f.GetValue(null))).ToArray();
             foreach (var s in statics) s.Item1.SetValue(null, s.Item2);
 
-            var storage = Path.Combine(Path.GetTempPath(), "zalleto-droid-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(storage, "files"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(storage, "files"));   // the app's own folder, as AndroidHost.Start sets it
+            if (storage != null) try { Directory.Delete(storage, true); } catch (IOException) { }
+            storage = Path.Combine(Path.GetTempPath(), "zalleto-droid-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(storage, "data", "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(storage, "data"));   // the app's own folder, as AndroidHost.Start sets it
             var app = typeof(MainApplication).Assembly;
             Forms.Init(null, null);
             foreach (var dep in app.GetCustomAttributes<DependencyAttribute>())
