@@ -157,17 +157,18 @@ namespace ZalleTo.Droid
 
         /// <summary>
         /// Format: name;WxH;orientation;density, for example "android1;1080x1920;portrait;3.00". It
-        /// needs ProblemActivity to be set.
+        /// reads the activity that Forms.Init was given.
         /// </summary>
         public string GetDeviceString()
         {
             string delim = ";";
-            Android.Views.Display display = ProblemActivity.WindowManager.DefaultDisplay;
+            Android.App.Activity context = Forms.Context as Android.App.Activity;
+            Android.Views.Display display = context.WindowManager.DefaultDisplay;
             Android.Graphics.Point size = new Android.Graphics.Point();
             display.GetSize(size);
 
             string orient = size.X > size.Y ? "landscape" : "portrait";
-            float density = ProblemActivity.Resources.DisplayMetrics.Density;
+            float density = context.Resources.DisplayMetrics.Density;
 
             // The density format "n2" uses the current culture, so its decimal separator can be a
             // comma.

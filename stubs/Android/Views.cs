@@ -627,7 +627,15 @@ namespace Android.Views
         public bool IsChecked { get; private set; }
         public bool IsCheckable { get; private set; }
 
-        public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
+        /// <summary>The items of its group when the group's checkableBehavior is single: checking one unchecks the others.</summary>
+        internal List<MenuItem> SingleGroup { get; set; }
+
+        public IMenuItem SetChecked(bool @checked)
+        {
+            if (@checked && SingleGroup != null) foreach (var other in SingleGroup) other.IsChecked = false;
+            IsChecked = @checked;
+            return this;
+        }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
         public IMenuItem SetIcon(Drawable icon) { return this; }
         public IMenuItem SetIcon(int iconRes) { return this; }

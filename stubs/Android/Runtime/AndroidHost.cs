@@ -46,7 +46,10 @@ namespace Android.Runtime
         public static Resources Resources { get; private set; }
         public static AssetManager Assets { get; private set; }
         public static LayoutInflation Inflater { get; private set; }
+        /// <summary>The package, version name and code of Properties/AndroidManifest.xml.</summary>
         public static string PackageName { get; private set; } = "com.galmevex.zalleto";
+        public static string VersionName { get; private set; } = "1.0";
+        public static int VersionCode { get; private set; } = 1;
         public static string StorageRoot { get; private set; }
         public static ApplicationInfo ApplicationInfo { get; } = new ApplicationInfo();
         public static PackageManager PackageManager { get; } = new HostPackageManager();
@@ -85,6 +88,20 @@ namespace Android.Runtime
             StorageRoot = storage ?? Environment.GetEnvironmentVariable("ZALLETO_DATA") ?? Path.Combine(Path.GetTempPath(), "zalleto-android");
             Directory.CreateDirectory(Path.Combine(StorageRoot, "data", "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(StorageRoot, "data"));
+            // The device's language is en-US: Xamarin.Android gives .NET the device's locale as its cultures.
+            var culture = new System.Globalization.CultureInfo("en-US");
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = culture;
+            Configuration.Locale = Java.Util.Locale.Default = new Java.Util.Locale("en-US");
+            var manifest = Path.Combine(AppFolder, "Properties", "AndroidManifest.xml");
+            if (File.Exists(manifest))
+            {
+                var m = System.Xml.Linq.XElement.Load(manifest);
+                System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+                PackageName = (string)m.Attribute("package") ?? PackageName;
+                VersionName = (string)m.Attribute(android + "versionName") ?? VersionName;
+                VersionCode = (int?)m.Attribute(android + "versionCode") ?? VersionCode;
+            }
             var table = new ResourceTable(appAssembly, Path.Combine(AppFolder, "Resources"));
             Resources = new Resources(table);
             Assets = new AssetManager(Path.Combine(AppFolder, "Assets"));
@@ -488,8 +505,7 @@ namespace Android.Runtime
         {
             public override PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
             {
-                var version = AppAssembly?.GetName().Version;
-                return new PackageInfo { PackageName = packageName, VersionName = version == null ? "1.0" : version.ToString(3), VersionCode = version?.Major ?? 1 };
+                return new PackageInfo { PackageName = packageName, VersionName = VersionName, VersionCode = VersionCode };
             }
         }
 

@@ -49,6 +49,7 @@ namespace Android.Runtime
             {
                 case "screen": return Screen();
                 case "tap": return Need(args, 1) ?? Tap(string.Join(" ", args));
+                case "press": return Need(args, 1) ?? Press(string.Join(" ", args));
                 case "type": return Need(args, 2) ?? Type(args[0], line.Substring(line.IndexOf(args[0], line.IndexOf(' ')) + args[0].Length).Trim());
                 case "menu": return Need(args, 1) ?? Menu(args[0]);
                 case "drawer": return Need(args, 1) ?? Drawer(string.Join(" ", args));
@@ -231,9 +232,16 @@ namespace Android.Runtime
                 foreach (var x in FormsShown(child)) yield return x;
         }
 
+        /// <summary>The shown view with that id name (or text); "ID:N" is the N-th child (from 1) of the view with that id.</summary>
         static AView FindView(string key)
         {
             var views = Roots().SelectMany(Shown).ToList();
+            int colon = key.LastIndexOf(':'), n;
+            if (colon > 0 && int.TryParse(key.Substring(colon + 1), out n))
+            {
+                var parent = views.FirstOrDefault(v => IdName(v.Id) == key.Substring(0, colon)) as ViewGroup;
+                if (parent != null) return n >= 1 && n <= parent.ChildCount ? parent.GetChildAt(n - 1) : null;
+            }
             return views.FirstOrDefault(v => IdName(v.Id) == key)
                 ?? views.FirstOrDefault(v => string.Equals(TextOf(v), key, StringComparison.OrdinalIgnoreCase));
         }
@@ -286,6 +294,15 @@ namespace Android.Runtime
                 return;
             }
             view.PerformClick();
+        }
+
+        /// <summary>Puts a finger down on a view with a touch listener without lifting it (a key shows its popup row, whose keys can then be tapped).</summary>
+        public static string Press(string key)
+        {
+            var view = FindView(key);
+            if (view == null || !view.HasTouchListener) return "no touch view " + key;
+            AndroidHost.Post(() => view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, view.Width / 2f, view.Height / 2f, 0)));
+            return "ok";
         }
 
         static void ClickForms(FElement element)

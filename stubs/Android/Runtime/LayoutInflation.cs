@@ -185,6 +185,7 @@ namespace Android.Runtime
             var name = table.NameOf(menuId);
             var path = name == null ? null : Path.Combine(table.ResourcesDir, "menu", name + ".xml");
             if (path == null || !File.Exists(path)) throw new Android.Content.Res.Resources.NotFoundException("menu resource ID #0x" + menuId.ToString("x"));
+            var singleGroups = new Dictionary<XElement, List<Android.Views.MenuItem>>();
             foreach (var item in XDocument.Load(path).Root.Descendants().Where(x => x.Name.LocalName == "item"))
             {
                 var attrs = new XmlAttributeSet(item, table);
@@ -192,6 +193,13 @@ namespace Android.Runtime
                 var m = (Android.Views.MenuItem)menu.Add(0, idName == null ? 0 : table.IdOf("id", idName, true), 0, table.Resolve(attrs.GetAttributeValue("title")));
                 m.IdName = idName;
                 if (attrs.GetAttributeValue("visible") == "false") m.SetVisible(false);
+                var group = item.Parent.Name.LocalName == "group" && (string)item.Parent.Attributes().FirstOrDefault(a => a.Name.LocalName == "checkableBehavior") == "single" ? item.Parent : null;
+                if (group != null)
+                {
+                    m.SetCheckable(true);
+                    m.SingleGroup = singleGroups.TryGetValue(group, out var list) ? list : singleGroups[group] = new List<Android.Views.MenuItem>();
+                    m.SingleGroup.Add(m);
+                }
                 if (attrs.GetAttributeValue("checkable") == "true") m.SetCheckable(true);
                 if (attrs.GetAttributeValue("checked") == "true") m.SetChecked(true);
             }
