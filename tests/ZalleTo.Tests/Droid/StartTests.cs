@@ -127,8 +127,7 @@ namespace ZalleTo.Tests.Droid
             Assert.Contains("tutorials FrameLayout", screen);
             Run("tap tutorials");
             Assert.Contains("\"Take a picture of a problem.\"", Screen());
-            Run("tap skip2");
-            Run("tap tutorials");
+            Assert.Equal("ok", Run("tap skip2"));
             Assert.DoesNotContain("tutorials FrameLayout", Screen());
             Assert.Equal("true", Config.Get("problemtutorialcomplete"));
 
