@@ -22,7 +22,7 @@ namespace ZalleTo
         /// </summary>
         public static async Task<string> getShortenedLink(string longLink)
         {
-            string apiLink = "https://firebasedynamiclinks.googleapis.com/v1/shortLinks?key=" + ApiKey;
+            string apiLink = (System.Environment.GetEnvironmentVariable("ZALLETO_SHORTLINKS_URL") ?? "https://firebasedynamiclinks.googleapis.com/v1/shortLinks") + "?key=" + ApiKey;
             string contentType = "application/json";
 
             HttpClient client = new HttpClient(new NativeMessageHandler());

@@ -2,6 +2,7 @@
 // (Activity, Application, Dialog, AlertDialog, Service, notifications), run by Android.Runtime.AndroidHost.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -352,6 +353,8 @@ namespace Android.App
     public class Notification : Java.Lang.Object
     {
         internal string Title, Text;
+        internal PendingIntent ContentIntent;
+        internal bool AutoCancel;
 
         public class Builder : Java.Lang.Object
         {
@@ -359,8 +362,8 @@ namespace Android.App
 
             public Builder(Context context) { }
 
-            public Builder SetAutoCancel(bool autoCancel) { return this; }
-            public Builder SetContentIntent(PendingIntent intent) { return this; }
+            public Builder SetAutoCancel(bool autoCancel) { n.AutoCancel = autoCancel; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
             public Builder SetContentText(string text) { n.Text = text; return this; }
             public Builder SetContentTitle(string title) { n.Title = title; return this; }
             public Builder SetDefaults(NotificationDefaults defaults) { return this; }
@@ -372,9 +375,27 @@ namespace Android.App
 
     public class NotificationManager : Java.Lang.Object
     {
+        /// <summary>The notifications in the shade, by id (a new one with the same id replaces the one before).</summary>
+        internal static readonly Dictionary<int, Notification> Shown = new Dictionary<int, Notification>();
+
         public virtual void Notify(int id, Notification notification)
         {
+            lock (Shown) Shown[id] = notification;
             AndroidHost.Record("notification", notification.Title + ": " + notification.Text);
+        }
+
+        /// <summary>The user taps the notification with that title, text or "title: text": its content intent is started (an auto-cancel one leaves the shade).</summary>
+        internal static bool Tap(string key)
+        {
+            KeyValuePair<int, Notification> shown;
+            lock (Shown)
+            {
+                shown = Shown.FirstOrDefault(kv => new[] { kv.Value.Title, kv.Value.Text, kv.Value.Title + ": " + kv.Value.Text }.Any(t => string.Equals(t, key, StringComparison.OrdinalIgnoreCase)));
+                if (shown.Value == null) return false;
+                if (shown.Value.AutoCancel) Shown.Remove(shown.Key);
+            }
+            if (shown.Value.ContentIntent != null) AndroidHost.Post(() => AndroidHost.StartActivity(AndroidHost.Application, shown.Value.ContentIntent.Intent, -1));
+            return true;
         }
     }
 

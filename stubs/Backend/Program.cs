@@ -1,7 +1,7 @@
 // Stand-in of the product's backend (token, api, apiuser, solver, topics, data and log services)
 // and of the web pages the app posts to (chat, graph subject, steps, graph, definition), on the
 // loopback ports that ApiClient's HostLocal names. It also stands in for the Facebook Graph profile
-// call and for MathPix's v3/latex (the picture read with 002_Ocr). Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
+// call, for MathPix's v3/latex (the picture read with 002_Ocr) and for Firebase Dynamic Links' shortLinks. Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,7 +68,7 @@ namespace Backend
             app.Use(async (ctx, next) =>
             {
                 var path = ctx.Request.Path.Value ?? "";
-                var open = path == "/GetOAuthToken" || path.StartsWith("/Apps") && path != "/AppsLog" || path.StartsWith("/facebook/") || path.StartsWith("/RequestFbProfile") || path == "/v3/latex";
+                var open = path == "/GetOAuthToken" || path.StartsWith("/Apps") && path != "/AppsLog" || path.StartsWith("/facebook/") || path.StartsWith("/RequestFbProfile") || path == "/v3/latex" || path == "/v1/shortLinks";
                 var auth = ctx.Request.Headers.Authorization.ToString();
                 if (!open && !(auth.StartsWith("Bearer ") && Store.AppTokenValid(auth.Substring(7))))
                 {
@@ -388,6 +388,20 @@ namespace Backend
                 var (asciimath, confidence) = ReadMath(S(await Body(r), "src") ?? "");
                 if (asciimath == "") return Results.Json(new { error = "No math found in the image", asciimath, latex_confidence = 0m }, Exact);
                 return Results.Json(new { asciimath, latex_confidence = confidence }, Exact);
+            });
+
+            // Firebase Dynamic Links' shortLinks: the long link (the domain prefix, then ?link=<deep link>&...)
+            // is kept and answered with a short link under the same prefix.
+            app.MapPost("/v1/shortLinks", async (HttpRequest r) =>
+            {
+                var longLink = S(await Body(r), "longDynamicLink") ?? "";
+                var q = longLink.IndexOf('?');
+                var deep = q < 0 ? null : System.Web.HttpUtility.ParseQueryString(longLink.Substring(q))["link"];
+                if (!Uri.IsWellFormedUriString(deep, UriKind.Absolute))
+                    return Results.Json(new { error = new { code = 400, message = "Bad Request: no valid link in the long dynamic link", status = "INVALID_ARGUMENT" } }, Exact, null, 400);
+                var shortLink = longLink.Substring(0, q).TrimEnd('/') + "/" + Guid.NewGuid().ToString("N").Substring(0, 17);
+                Store.Add("shortLink", null, null, new JsonObject { ["shortLink"] = shortLink, ["longDynamicLink"] = longLink }.ToJsonString());
+                return Results.Json(new { shortLink, previewLink = shortLink + "?d=1" }, Exact);
             });
             return app;
         }

@@ -79,8 +79,9 @@ namespace Android.Runtime
         /// storage is the device's storage, kept between starts (ZALLETO_DATA, else the temp folder's zalleto-android):
         /// its data/ folder is the app's own (HOME, as Xamarin.Android sets it; Environment.SpecialFolder.Personal is
         /// data/Documents here, as .NET on Linux has it), the rest is the external storage. A fresh folder is a fresh install.
+        /// link: the app is opened from a link (an ACTION_VIEW intent carrying it as its data), as a tapped invite link opens it.
         /// </summary>
-        public static void Start(Assembly appAssembly, string root = null, string storage = null)
+        public static void Start(Assembly appAssembly, string root = null, string storage = null, string link = null)
         {
             Reset();
             AppAssembly = appAssembly;
@@ -117,7 +118,9 @@ namespace Android.Runtime
             });
             var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             if (launcher == null) throw new InvalidOperationException("no [Activity(MainLauncher = true)] in " + appAssembly.GetName().Name);
-            Post(() => StartActivity(Application, new Intent(Application, launcher), -1));
+            var intent = new Intent(Application, launcher);
+            if (link != null) { intent.SetAction(Intent.ActionView); intent.SetData(Android.Net.Uri.Parse(link)); }
+            Post(() => StartActivity(Application, intent, -1));
             RunUntilIdle();
         }
 
@@ -128,6 +131,7 @@ namespace Android.Runtime
                 queue.Clear(); stack.Clear(); dialogs.Clear(); recorded.Clear(); outsideRequests.Clear();
             }
             CurrentSnackbar = null;
+            lock (NotificationManager.Shown) NotificationManager.Shown.Clear();
             Exited = false;
             cameraFrame = null;
         }

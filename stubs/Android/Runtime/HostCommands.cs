@@ -256,7 +256,7 @@ namespace Android.Runtime
 
         // ---- acting ----
 
-        /// <summary>Clicks the view with that id name or text (its listeners, an adapter view's item click, or a touch down/up); a Forms element gets Clicked or its tap.</summary>
+        /// <summary>Clicks the view with that id name or text (its listeners, an adapter view's item click, or a touch down/up); a Forms element gets Clicked or its tap; else the snackbar's action or a notification (by title or text).</summary>
         public static string Tap(string key)
         {
             var view = FindView(key);
@@ -272,6 +272,7 @@ namespace Android.Runtime
                 return "ok";
             }
             if (AndroidHost.TapSnackbarAction(key)) return "ok";
+            if (Android.App.NotificationManager.Tap(key)) return "ok";
             return "no view " + key;
         }
 

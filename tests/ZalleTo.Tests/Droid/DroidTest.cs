@@ -39,22 +39,35 @@ namespace ZalleTo.Tests.Droid
         static readonly Type[] Fresh = { typeof(Globals), typeof(Globals_Android), typeof(AdHelper) };
 
         static Tuple<FieldInfo, object>[] statics;
-        static string storage;
+        static string storage, link;
+        static bool sameDevice;
+
+        /// <summary>Starts the app again on the same device (its storage kept, the app's statics as in a new process), opened from link if given (e.g. an invite link carrying ?auid=, as tapping it opens the app).</summary>
+        protected static string Relaunch(string link = null)
+        {
+            DroidTest.link = link;
+            sameDevice = true;
+            try { return Launch(); } finally { DroidTest.link = null; sameDevice = false; }
+        }
 
         /// <summary>Starts the app on a new device and lets it settle; gives the first screen.</summary>
         protected static string Launch(bool online = true, params string[] config)
         {
             StartBackend();
             Environment.SetEnvironmentVariable("ZALLETO_MATHPIX_URL", "http://localhost:50759/v3/latex");
+            Environment.SetEnvironmentVariable("ZALLETO_SHORTLINKS_URL", "http://localhost:50759/v1/shortLinks");
             API.Host = HostType.Local;
 
             statics = statics ?? Fresh.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => Tuple.Create(f, f.GetValue(null))).ToArray();
             foreach (var s in statics) s.Item1.SetValue(null, s.Item2);
 
-            if (storage != null) try { Directory.Delete(storage, true); } catch (IOException) { }
-            storage = Path.Combine(Path.GetTempPath(), "zalleto-droid-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(storage, "data", "Documents"));
+            if (!sameDevice)
+            {
+                if (storage != null) try { Directory.Delete(storage, true); } catch (IOException) { }
+                storage = Path.Combine(Path.GetTempPath(), "zalleto-droid-tests", Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(storage, "data", "Documents"));
+            }
             Environment.SetEnvironmentVariable("HOME", Path.Combine(storage, "data"));   // the app's own folder, as AndroidHost.Start sets it
             var app = typeof(MainApplication).Assembly;
             Forms.Init(null, null);
@@ -68,7 +81,7 @@ namespace ZalleTo.Tests.Droid
             foreach (var kv in config) Config.Set(kv.Substring(0, kv.IndexOf('=')), kv.Substring(kv.IndexOf('=') + 1));
 
             AndroidHost.Online = online;
-            AndroidHost.Start(app, null, storage);
+            AndroidHost.Start(app, null, storage, link);
             return Screen();
         }
 
