@@ -30,7 +30,8 @@ namespace ZalleTo.Tests.Droid
     /// state (activity stack, dialogs, records) reset by AndroidHost.Start, the app's statics listed in Fresh put back as
     /// they were before the first launch, and the app's [assembly: Dependency] classes registered again (another test
     /// class may have registered its own). Launch(online: false) starts without a network; Launch(config: ...) writes
-    /// Config keys ("key=value") into the new install before the app starts. Tests run one at a time (AssemblyInfo.cs).
+    /// Config keys ("key=value") into the new install before the app starts. Relaunch(link) starts the app again on the
+    /// same device (as the user opens it again), optionally from a link. Tests run one at a time (AssemblyInfo.cs).
     /// The backend is started once per process and keeps its users; sign up with new emails.
     /// </summary>
     public abstract class DroidTest : IDisposable
