@@ -205,14 +205,15 @@ namespace Android.Support.V4.App
         public virtual void Dismiss()
         {
             if (dialog != null && dialog.IsShowing) dialog.Dismiss();
-            else End();
+            else AndroidHost.Post(End);
         }
 
         public virtual void DismissAllowingStateLoss() { Dismiss(); }
 
         public virtual void OnCancel(IDialogInterface dialog) { }
 
-        public virtual void OnDismiss(IDialogInterface dialog) { End(); }
+        /// <summary>As on Android, the fragment is removed by a transaction that runs after the current message: Activity stays set until then.</summary>
+        public virtual void OnDismiss(IDialogInterface dialog) { AndroidHost.Post(End); }
 
         void End()
         {

@@ -201,8 +201,9 @@ namespace Backend
                 }
                 else if (!string.IsNullOrEmpty(S(b, "fbId")))
                 {
-                    // fbId carries the Facebook access token the app got at sign-in.
-                    var f = Store.FbUserByToken(S(b, "fbId"));
+                    // fbId is the id of the Facebook profile the app read with its sign-in token.
+                    long.TryParse(S(b, "fbId"), out var fbId);
+                    var f = Store.FbUserById(fbId);
                     if (f == null) return Fail(MessageId.AccountInfoInvalid);
                     email = f.Email ?? "";
                     u.FbId = f.Id;

@@ -152,6 +152,19 @@ namespace Backend
             return u;
         }
 
+        /// <summary>
+        /// The account subscribeAppsAnonymous makes once the store has validated an anonymous purchase, which the
+        /// billing stand-in never does: only a test's own call makes one. Its email is the install's "ANONID@syvilin".
+        /// </summary>
+        public User NewAnonymousSubscriber(string anonUserId)
+        {
+            var u = new User { Email = anonUserId + "@syvilin", AnonUserId = anonUserId, Roles = (int)(ZalleTo.UserRoles.StepByStep | ZalleTo.UserRoles.Paid),
+                SubSource = (int)ZalleTo.SubscriptionSources.GooglePlay, SubStatus = (int)ZalleTo.SubscriptionStatus.Active, SubEndDate = DateTime.UtcNow.AddMonths(1) };
+            Do(c => c.Insert(u));
+            NewSession(u);
+            return u;
+        }
+
         public void Save(User u)
         {
             Do(c => c.Update(u));
@@ -180,6 +193,11 @@ namespace Backend
             var f = new FbUser { AccessToken = NewSecret(), Email = email, FirstName = firstName, LastName = lastName };
             Do(c => c.Insert(f));
             return f;
+        }
+
+        public FbUser FbUserById(long id)
+        {
+            return Do(c => c.Find<FbUser>(id));
         }
 
         public FbUser FbUserByToken(string token)
