@@ -308,7 +308,11 @@ namespace Android.Runtime
         static void ClickForms(FElement element)
         {
             if (element is Xamarin.Forms.IButtonController button) { button.SendClicked(); return; }
-            if (element is Xamarin.Forms.View view)
+            // A touch on an element without a tap of its own reaches the nearest layout around it that has one.
+            var view = element as Xamarin.Forms.View;
+            while (view != null && !view.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().Any() && view.Parent is Xamarin.Forms.View parent)
+                view = parent;
+            if (view != null)
                 foreach (var tap in view.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().ToList())
                     tap.SendTapped(view);
         }
