@@ -194,6 +194,7 @@ namespace Android.Support.V4.App
             this.manager.Add(this);
             OnCreate(null);
             dialog = OnCreateDialog(null);
+            dialog.SetOnDismissListener(null);   // as on Android, the fragment itself is its dialog's dismiss listener (onDismissed)
             dialog.onCancelled = () => OnCancel(dialog);
             dialog.onDismissed = () => OnDismiss(dialog);
             if (!Cancelable) dialog.SetCancelable(false);

@@ -335,8 +335,8 @@ namespace Backend
 
             app.MapPost("/localsolver/getGlossaryDefinition/", async (HttpRequest r) =>
             {
-                var id = (S(await Body(r), "id") ?? "").ToLowerInvariant();
-                return glossary.ContainsKey(id) ? Reply(ResponseStatuses.Success, MessageId.NotSet, new { definition = S(glossary, id) }) : Fail(MessageId.ErrorGeneric);
+                var id = S(await Body(r), "id") ?? "";
+                return glossary.ContainsKey(id) ? Reply(ResponseStatuses.Success, MessageId.NotSet, new { definition = S(glossary[id], "definition") }) : Fail(MessageId.ErrorGeneric);
             });
 
             // Topics: those whose rule matches the problem come first (tier 1), the subject's others after.
@@ -376,8 +376,10 @@ namespace Backend
             app.MapPost("/AppsDefinition", async (HttpRequest r) =>
             {
                 var raw = await Raw(r);
-                var id = (S(Parse(raw), "definitionId") ?? "").ToLowerInvariant();
-                return Page("Definition", raw, "<p id=\"definition\">" + WebUtility.HtmlEncode(glossary.ContainsKey(id) ? S(glossary, id) : "No definition found.") + "</p>");
+                var id = S(Parse(raw), "definitionId") ?? "";
+                var term = glossary.ContainsKey(id) ? glossary[id] : null;
+                return Page("Definition", raw, term == null ? "<p id=\"definition\">No definition found.</p>"
+                    : "<h2 id=\"term\">" + WebUtility.HtmlEncode(S(term, "term")) + "</h2><p id=\"definition\">" + WebUtility.HtmlEncode(S(term, "definition")) + "</p>");
             });
 
             // MathPix: the picture comes as a data URL with the app's app_id and app_key headers. A

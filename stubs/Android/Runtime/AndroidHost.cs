@@ -337,6 +337,7 @@ namespace Android.Runtime
                 else if (top && next != null) Resume(next.Activity);
                 Stop(r);
                 Destroy(r);
+                if (CurrentSnackbar?.View.Context == activity) CurrentSnackbar = null;   // a snackbar goes with its activity's views
                 if (stack.Count == 0) Exited = true;
             });
         }

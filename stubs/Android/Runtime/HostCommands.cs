@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.Support.Design.Widget;
@@ -152,6 +153,8 @@ namespace Android.Runtime
                 {
                     if (w.Url != null) sb.Append(" url ").Append(w.Url);
                     if (w.Interfaces.Count > 0) sb.Append(" js ").Append(string.Join(",", w.Interfaces.Keys));
+                    var shown = PageText(w.Page);
+                    if (shown != "") sb.Append(" page \"").Append(shown).Append('"');
                 }
                 sb.AppendLine();
                 if (v.Visibility != ViewStates.Visible) return;
@@ -165,6 +168,15 @@ namespace Android.Runtime
             if (v is ViewGroup g)
                 foreach (var child in g.Children.ToList())
                     if (!(child is IVisualElementRenderer) || !(v is IVisualElementRenderer)) Print(sb, child, depth);
+        }
+
+        /// <summary>What a page shows as text: its body's words, its head and preformatted blocks (the posted data, printed as the post) left out.</summary>
+        static string PageText(string html)
+        {
+            if (string.IsNullOrEmpty(html)) return "";
+            html = Regex.Replace(html, "<head.*?</head>|<pre.*?</pre>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<[^>]*>", " ");
+            return Regex.Replace(System.Net.WebUtility.HtmlDecode(html), "\\s+", " ").Trim();
         }
 
         static IEnumerable<FElement> FormsChildren(FElement e)
