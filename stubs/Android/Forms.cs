@@ -1,6 +1,7 @@
 // Stand-in of Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android and Xamarin.Forms.Forms): Forms.Init
 // with a plain IPlatformServices on the host's UI queue and the app's [assembly: Dependency]/[ExportRenderer]
-// registrations; Platform.CreateRenderer gives a renderer whose ViewGroup holds the Forms element for the host.
+// registrations; Platform.CreateRenderer gives a renderer whose ViewGroup holds the Forms element for the host, with the
+// registered renderers of the elements under it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -231,7 +232,27 @@ namespace Xamarin.Forms.Platform.Android
             }
             renderer = renderer ?? new DefaultRenderer(context);
             renderer.SetElement(element);
+            Pack(renderer, element, context);
             return renderer;
+        }
+
+        /// <summary>
+        /// As Forms' packager does: each descendant element that has a renderer registered gets it, added to this renderer's
+        /// view and shown as the element's IsVisible says (its own descendants go to it); the others stay in the element tree.
+        /// </summary>
+        static void Pack(IVisualElementRenderer renderer, Element element, Context context)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var visual = child as VisualElement;
+                var type = visual == null ? null : Registrar.Registered.GetHandlerTypeForObject(visual);
+                if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type)) { Pack(renderer, child, context); continue; }
+                var view = CreateRendererWithContext(visual, context).View;
+                Action show = () => view.Visibility = visual.IsVisible ? ViewStates.Visible : ViewStates.Invisible;
+                show();
+                visual.PropertyChanged += (s, a) => { if (a.PropertyName == VisualElement.IsVisibleProperty.PropertyName) show(); };
+                renderer.ViewGroup.AddView(view);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in of the Android host: Android.Hardware (the legacy camera, inert), Android.Hardware.Camera2 (one back camera
-// whose still capture is the image file that the host's `camera FILE` command gives) and Android.Media's ImageReader.
+// Stand-in of the Android host: Android.Hardware (the legacy camera, whose preview frames are the host's camera image),
+// Android.Hardware.Camera2 (one back camera whose still capture is the image file that the host's `camera FILE` command
+// gives) and Android.Media's ImageReader.
 using System;
 using System.Collections.Generic;
 using Android.Graphics;
@@ -11,26 +12,56 @@ using Java.Lang;
 
 namespace Android.Hardware
 {
-    /// <summary>The legacy camera API: the host has no camera behind it (it is used only below SDK 28).</summary>
+    /// <summary>
+    /// The legacy camera API (used below SDK 28): while the preview runs, each focus change (an autofocus done or
+    /// cancelled) brings one preview frame of the host's camera image (NV21 luma, neutral chroma) in the next buffer
+    /// handed back; no frames flow on their own.
+    /// </summary>
     public class Camera : Java.Lang.Object
     {
         readonly Parameters parameters = new Parameters();
+        readonly Queue<byte[]> buffers = new Queue<byte[]>();
+        IPreviewCallback previewCallback;
+        bool previewing;
 
         public static Camera Open() { return new Camera(); }
         public static Camera Open(int cameraId) { return new Camera(); }
-        public static void GetCameraInfo(int cameraId, CameraInfo cameraInfo) { cameraInfo.Orientation = 90; }
+        public static void GetCameraInfo(int cameraId, CameraInfo cameraInfo) { cameraInfo.Orientation = SensorOrientation; }
+        internal const int SensorOrientation = 90;
 
         public virtual Parameters GetParameters() { return parameters; }
         public virtual void SetParameters(Parameters p) { }
-        public virtual void AddCallbackBuffer(byte[] callbackBuffer) { }
-        public virtual void AutoFocus(IAutoFocusCallback cb) { cb?.OnAutoFocus(true, this); }
-        public virtual void CancelAutoFocus() { }
-        public virtual void Release() { }
+        public virtual void AddCallbackBuffer(byte[] callbackBuffer) { buffers.Enqueue(callbackBuffer); }
+        public virtual void AutoFocus(IAutoFocusCallback cb) { cb?.OnAutoFocus(true, this); NextFrame(); }
+        public virtual void CancelAutoFocus() { NextFrame(); }
+        public virtual void Release() { previewing = false; }
         public virtual void SetDisplayOrientation(int degrees) { }
-        public virtual void SetPreviewCallbackWithBuffer(IPreviewCallback cb) { }
+        public virtual void SetPreviewCallbackWithBuffer(IPreviewCallback cb) { previewCallback = cb; }
         public virtual void SetPreviewDisplay(ISurfaceHolder holder) { }
-        public virtual void StartPreview() { }
-        public virtual void StopPreview() { }
+        public virtual void StartPreview() { previewing = true; }
+        public virtual void StopPreview() { previewing = false; }
+
+        void NextFrame()
+        {
+            AndroidHost.Post(() =>
+            {
+                if (!previewing || previewCallback == null || buffers.Count == 0) return;
+                int width = parameters.PreviewWidth, height = parameters.PreviewHeight;
+                using (var sensor = AndroidHost.SensorFrame(width, height, SensorOrientation))
+                {
+                    if (sensor == null || buffers.Peek().Length < width * height * 3 / 2) return;
+                    var buffer = buffers.Dequeue();
+                    for (int y = 0; y < height; y++)
+                        for (int x = 0; x < width; x++)
+                        {
+                            var c = sensor.GetPixel(x, y);
+                            buffer[y * width + x] = (byte)((c.Red * 299 + c.Green * 587 + c.Blue * 114) / 1000);
+                        }
+                    for (int i = width * height; i < width * height * 3 / 2; i++) buffer[i] = 128;
+                    previewCallback.OnPreviewFrame(buffer, this);
+                }
+            });
+        }
 
         public class CameraInfo : Java.Lang.Object
         {
@@ -62,7 +93,8 @@ namespace Android.Hardware
             public virtual IList<Size> SupportedPreviewSizes { get; } = new List<Size> { new Size(1280, 720) };
             public virtual string FlashMode { get; set; } = "off";
             public virtual IList<string> SupportedFlashModes { get; } = new List<string> { "off", "torch" };
-            public virtual void SetPreviewSize(int width, int height) { }
+            internal int PreviewWidth = 1280, PreviewHeight = 720;
+            public virtual void SetPreviewSize(int width, int height) { PreviewWidth = width; PreviewHeight = height; }
             public virtual string Flatten() { return "focus-mode=" + FocusMode + ";flash-mode=" + FlashMode; }
         }
 
@@ -233,7 +265,10 @@ namespace Android.Hardware.Camera2
         public override int Capture(CaptureRequest request, CaptureCallback listener, Handler handler)
         {
             foreach (var target in request.Targets)
-                ImageReader.ForSurface(target)?.Deliver(AndroidHost.TakeCameraFrame());
+            {
+                var reader = ImageReader.ForSurface(target);
+                reader?.Deliver(AndroidHost.TakeCameraFrame(reader.Width, reader.Height, ((Integer)new CameraCharacteristics().Get(CameraCharacteristics.SensorOrientation)).IntValue()));
+            }
             if (listener != null) CameraDevice.Deliver(handler, () => listener.OnCaptureCompleted(this, request, new TotalCaptureResult()));
             return 0;
         }

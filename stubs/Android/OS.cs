@@ -1,4 +1,4 @@
-// Stand-in of the Android host: Android.OS (Build with SdkInt 28, Bundle, Handler on the host's UI queue),
+// Stand-in of the Android host: Android.OS (Build with SdkInt 28 unless a test sets it, Bundle, Handler on the host's UI queue),
 // Android.Net, Android.Provider, Android.Speech, Android.Icu, Android.Util and Android.Text, for what 004 names.
 using System;
 using System.Collections.Generic;
@@ -26,8 +26,8 @@ namespace Android.OS
 
         public class VERSION : Java.Lang.Object
         {
-            /// <summary>Fixed at 28 (Android 9): the host stands in for one device.</summary>
-            public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.P; } }
+            /// <summary>28 (Android 9), the host's device; a test may set AndroidHost.SdkInt to an older one.</summary>
+            public static BuildVersionCodes SdkInt { get { return Android.Runtime.AndroidHost.SdkInt; } }
             public static string Codename { get { return "REL"; } }
             public static string Incremental { get { return "1"; } }
             public static string Release { get { return "9"; } }

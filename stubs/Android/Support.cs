@@ -1,6 +1,6 @@
 // Stand-in of the Android Support libraries (Xamarin.Android.Support.*): AppCompatActivity with its action bar,
 // fragments and DialogFragment, the support AlertDialog, DrawerLayout, NavigationView, Snackbar (recorded for the host),
-// ContextCompat/ActivityCompat (every permission granted), Toolbar, CardView, AppCompatButton.
+// ContextCompat/ActivityCompat (permissions granted unless the host's user refuses), Toolbar, CardView, AppCompatButton.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,8 +95,8 @@ namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        /// <summary>The host grants every permission.</summary>
-        public static Permission CheckSelfPermission(Context context, string permission) { return Permission.Granted; }
+        /// <summary>Granted unless the host's user refused it (`permission NAME deny|never`).</summary>
+        public static Permission CheckSelfPermission(Context context, string permission) { return AndroidHost.IsGranted(permission) ? Permission.Granted : Permission.Denied; }
         public static Color GetColor(Context context, int id) { return new Color(context.Resources.GetColor(id)); }
         public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) { return context.Resources.GetDrawable(id); }
     }
@@ -106,13 +106,14 @@ namespace Android.Support.V4.App
 {
     public class ActivityCompat : Android.Support.V4.Content.ContextCompat
     {
-        /// <summary>Every permission is granted; the result comes back on the UI queue.</summary>
+        /// <summary>The system's permission screen pauses the activity, answers with the host user's choices (granted unless refused), and the activity resumes.</summary>
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
-            AndroidHost.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
+            AndroidHost.RequestPermissions(activity, permissions, requestCode);
         }
 
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) { return false; }
+        /// <summary>True after a refusal that was not for good.</summary>
+        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) { return AndroidHost.AskAgain(permission); }
     }
 
     public class SupportActivity : Activity { }

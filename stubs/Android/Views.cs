@@ -404,10 +404,18 @@ namespace Android.Views
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public virtual ISurfaceHolder Holder { get; } = new SurfaceHolder();
 
+        /// <summary>The surface is made (then sized to the display) on the UI queue after a callback is added, as when the view is attached.</summary>
         class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
             public Surface Surface { get; } = new Surface(null);
-            public void AddCallback(ISurfaceHolderCallback callback) { }
+            public void AddCallback(ISurfaceHolderCallback callback)
+            {
+                AndroidHost.Post(() =>
+                {
+                    callback.SurfaceCreated(this);
+                    callback.SurfaceChanged(this, Format.Opaque, AndroidHost.DisplayMetrics.WidthPixels, AndroidHost.DisplayMetrics.HeightPixels);
+                });
+            }
             public void RemoveCallback(ISurfaceHolderCallback callback) { }
         }
     }

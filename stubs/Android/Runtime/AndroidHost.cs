@@ -37,6 +37,7 @@ namespace Android.Runtime
         static int background;
         static long lastPost;
         static byte[] cameraFrame;
+        static readonly Dictionary<string, bool> refused = new Dictionary<string, bool>();
 
         /// <summary>The folder that holds 004_ZalleToDroid (ZALLETO_ROOT, else found by walking up from the current folder).</summary>
         public static string Root { get; private set; }
@@ -56,6 +57,8 @@ namespace Android.Runtime
         public static DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics { WidthPixels = 1080, HeightPixels = 1920, Density = 3f, ScaledDensity = 3f, DensityDpi = 480 };
         public static Configuration Configuration { get; } = new Configuration();
         public static IWindowManager WindowManager { get; } = new WindowManagerImpl();
+        /// <summary>What Build.VERSION.SdkInt reports: 28 (Android 9) on each start; a test may set an older one.</summary>
+        public static Android.OS.BuildVersionCodes SdkInt { get; set; } = Android.OS.BuildVersionCodes.P;
 
         /// <summary>Whether the device has a network (the host's `online on|off`).</summary>
         public static bool Online { get; set; } = true;
@@ -66,7 +69,8 @@ namespace Android.Runtime
 
         public static Activity CurrentActivity { get { lock (gate) return stack.Count == 0 ? null : stack[stack.Count - 1].Activity; } }
         public static IReadOnlyList<Activity> Activities { get { lock (gate) return stack.Select(r => r.Activity).ToList(); } }
-        public static Dialog CurrentDialog { get { lock (gate) return dialogs.LastOrDefault(); } }
+        /// <summary>The last dialog shown over the current activity (a dialog lies in its activity's window, which another activity covers).</summary>
+        public static Dialog CurrentDialog { get { lock (gate) return dialogs.LastOrDefault(d => !(d.Context is Activity) || d.Context == CurrentActivity); } }
         public static Snackbar CurrentSnackbar { get; private set; }
 
         static AndroidHost()
@@ -130,6 +134,8 @@ namespace Android.Runtime
             CurrentSnackbar = null;
             Exited = false;
             cameraFrame = null;
+            lock (refused) refused.Clear();
+            SdkInt = Android.OS.BuildVersionCodes.P;
         }
 
         static string FindRoot()
@@ -458,20 +464,71 @@ namespace Android.Runtime
 
         // ---- camera ----
 
-        /// <summary>The camera's next still capture is this image file (the host's `camera FILE`).</summary>
+        /// <summary>What the camera sees from now on: this image file (the host's `camera FILE`), as the scene in front of the phone held upright.</summary>
         public static void SetCameraFrame(string file) { cameraFrame = File.ReadAllBytes(file); }
 
-        internal static byte[] TakeCameraFrame()
+        /// <summary>
+        /// What a sensor of that size (landscape) mounted at sensorOrientation degrees sees: the image is the scene in front
+        /// of the phone held upright, fitted into the upright frame on white, and turned as the sensor sees it. Null when the
+        /// host gave no image.
+        /// </summary>
+        internal static SkiaSharp.SKBitmap SensorFrame(int width, int height, int sensorOrientation)
         {
             var frame = cameraFrame;
             if (frame == null) return null;
-            var bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(frame, 0, frame.Length);
-            if (bitmap == null) return null;
-            using (var ms = new MemoryStream())
+            using (var scene = SkiaSharp.SKBitmap.Decode(frame))
             {
-                bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 95, ms);
-                return ms.ToArray();
+                if (scene == null) return null;
+                bool turned = sensorOrientation % 180 != 0;
+                int uprightWidth = turned ? height : width, uprightHeight = turned ? width : height;
+                float scale = Math.Min((float)uprightWidth / scene.Width, (float)uprightHeight / scene.Height);
+                var sensor = new SkiaSharp.SKBitmap(width, height);
+                using (var canvas = new SkiaSharp.SKCanvas(sensor))
+                {
+                    canvas.Clear(SkiaSharp.SKColors.White);
+                    canvas.Translate(width / 2f, height / 2f);
+                    canvas.RotateDegrees(-sensorOrientation);
+                    canvas.Scale(scale);
+                    canvas.DrawBitmap(scene, -scene.Width / 2f, -scene.Height / 2f);
+                }
+                return sensor;
             }
+        }
+
+        /// <summary>A still capture as a JPEG (its orientation is only a tag: the pixels stay as the sensor sees them).</summary>
+        internal static byte[] TakeCameraFrame(int width, int height, int sensorOrientation)
+        {
+            using (var sensor = SensorFrame(width, height, sensorOrientation))
+            {
+                if (sensor == null) return null;
+                using (var image = SkiaSharp.SKImage.FromBitmap(sensor))
+                    return image.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 95).ToArray();
+            }
+        }
+
+        // ---- permissions ----
+
+        /// <summary>The user's answer to the app's permission requests (the host's `permission NAME allow|deny|never`): allowed (as each start has it), denied (asked again next time), or denied for good.</summary>
+        public static void SetPermission(string permission, bool allowed, bool forGood = false)
+        {
+            lock (refused) { if (allowed) refused.Remove(permission); else refused[permission] = forGood; }
+        }
+
+        internal static bool IsGranted(string permission) { lock (refused) return !refused.ContainsKey(permission); }
+
+        /// <summary>Denied, but not for good: the app may explain and ask again.</summary>
+        internal static bool AskAgain(string permission) { bool forGood; lock (refused) return refused.TryGetValue(permission, out forGood) && !forGood; }
+
+        /// <summary>The system's permission screen comes over the activity (which pauses) and answers with the user's choices; then the activity resumes.</summary>
+        internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+        {
+            Post(() =>
+            {
+                bool top = CurrentActivity == activity;
+                if (top) Pause(activity);
+                activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => IsGranted(p) ? Permission.Granted : Permission.Denied).ToArray());
+                if (top) Resume(activity);
+            });
         }
 
         // ---- system services ----

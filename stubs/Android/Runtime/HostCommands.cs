@@ -1,6 +1,7 @@
 // Stand-in of the Android host: the user's side of the device. It prints the screen (activity, dialog, their views
 // and Forms elements, and what was recorded since) and acts as the user would: tap, type, menu, drawer, back, and the
-// outside world: js (the page calls the app), result (an outside activity returns), broadcast, camera, online.
+// outside world: js (the page calls the app), result (an outside activity returns), broadcast, camera, permission, online;
+// drag moves a finger across the screen.
 // stubs/AndroidHost and the tests share it.
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,8 @@ namespace Android.Runtime
                 case "result": return Need(args, 1) ?? Result(args[0], args.Skip(1).ToArray());
                 case "broadcast": return Need(args, 1) ?? Broadcast(args[0]);
                 case "camera": AndroidHost.SetCameraFrame(string.Join(" ", args)); return "ok";
+                case "permission": return Need(args, 2) ?? Permission(args[0], args[1]);
+                case "drag": return Need(args, 4) ?? Drag(args);
                 case "online":
                     AndroidHost.Online = args.FirstOrDefault() != "off";
                     AndroidHost.SendBroadcast(AndroidHost.Application, new Intent("android.net.conn.CONNECTIVITY_CHANGE"));
@@ -302,6 +305,41 @@ namespace Android.Runtime
             var view = FindView(key);
             if (view == null || !view.HasTouchListener) return "no touch view " + key;
             AndroidHost.Post(() => view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, view.Width / 2f, view.Height / 2f, 0)));
+            return "ok";
+        }
+
+        /// <summary>
+        /// A finger goes down at screen point (X1, Y1), moves to (X2, Y2) and lifts, on the topmost shown view that takes
+        /// touches (a touch listener or its own OnTouchEvent); the coordinates are screen pixels.
+        /// </summary>
+        public static string Drag(string[] args)
+        {
+            var p = args.Take(4).Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+            var view = Roots().SelectMany(Shown).LastOrDefault(v => v.HasTouchListener
+                || v.GetType().GetMethod("OnTouchEvent", new[] { typeof(MotionEvent) }).DeclaringType != typeof(AView));
+            if (view == null) return "no touch view";
+            AndroidHost.Post(() =>
+            {
+                const int steps = 8;
+                view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, p[0], p[1], 0));
+                for (int i = 1; i <= steps; i++)
+                    view.DispatchTouchEvent(MotionEvent.Obtain(0, i * 10, MotionEventActions.Move, p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps, 0));
+                view.DispatchTouchEvent(MotionEvent.Obtain(0, steps * 10 + 10, MotionEventActions.Up, p[2], p[3], 0));
+            });
+            return "ok";
+        }
+
+        /// <summary>The user's answer when the app asks for a permission (android.permission.NAME, or NAME alone): allow, deny, or never (denied, don't ask again).</summary>
+        public static string Permission(string name, string answer)
+        {
+            var permission = name.Contains('.') ? name : "android.permission." + name.ToUpperInvariant();
+            switch (answer.ToLowerInvariant())
+            {
+                case "allow": AndroidHost.SetPermission(permission, true); break;
+                case "deny": AndroidHost.SetPermission(permission, false); break;
+                case "never": AndroidHost.SetPermission(permission, false, true); break;
+                default: return "allow, deny or never";
+            }
             return "ok";
         }
 
