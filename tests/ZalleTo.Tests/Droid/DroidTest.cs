@@ -28,10 +28,12 @@ namespace ZalleTo.Tests.Droid
     ///
     /// Each Launch is a new device: a fresh storage folder (so a fresh SQLite file: Config, user state), the host's
     /// state (activity stack, dialogs, records) reset by AndroidHost.Start, the app's statics listed in Fresh put back as
-    /// they were before the first launch, and the app's [assembly: Dependency] classes registered again (another test
-    /// class may have registered its own). Launch(online: false) starts without a network; Launch(config: ...) writes
-    /// Config keys ("key=value") into the new install before the app starts. Relaunch(link) starts the app again on the
-    /// same device (as the user opens it again), optionally from a link. Tests run one at a time (AssemblyInfo.cs).
+    /// they were before the first launch, Forms initialised again (so the app's [ExportRenderer]s are registered even when
+    /// another test class called Forms.Init before the app was loaded), and the app's [assembly: Dependency] classes
+    /// registered again (another test class may have registered its own). Launch(online: false) starts without a network;
+    /// Launch(config: ...) writes Config keys ("key=value") into the new install before the app starts. Relaunch(link)
+    /// starts the app again on the same device (as the user opens it again), optionally from a link. Tests run one at a
+    /// time (AssemblyInfo.cs).
     /// The backend is started once per process and keeps its users; sign up with new emails.
     /// </summary>
     public abstract class DroidTest : IDisposable
@@ -71,6 +73,9 @@ namespace ZalleTo.Tests.Droid
             }
             Environment.SetEnvironmentVariable("HOME", Path.Combine(storage, "data"));   // the app's own folder, as AndroidHost.Start sets it
             var app = typeof(MainApplication).Assembly;
+            // Forms initialised as in a new process, now that the app is loaded: a test class that called Forms.Init
+            // before left the app's [ExportRenderer]s unregistered (no MathPixToolRenderer, so a drag moved no crop).
+            typeof(Forms).GetProperty(nameof(Forms.IsInitialized)).SetValue(null, false);
             Forms.Init(null, null);
             foreach (var dep in app.GetCustomAttributes<DependencyAttribute>())
             {
