@@ -315,7 +315,7 @@ namespace ZalleTo
 			manageBillingClick.Tapped += ManageBilling_Clicked;
 			manageBillingButton.GestureRecognizers.Add (manageBillingClick);
 
-			restoreSubscriptionButton = new Label{Text = Globals.GetLocalizedString("Restore Subscription"),
+			restoreSubscriptionButton = new Label{Text = Globals.GetLocalizedString("restore_subscription"),
 				BackgroundColor = Color.White,
 				FontSize = GetFontSize(17),
 				TextColor = syvilinBlue,

@@ -77,6 +77,8 @@ namespace ZalleTo.Droid
             if (billingHelper == null)
             {
                 billingHelper = new BillingHelper();
+                billingHelper.OnUpdateDone += HandleRestoreDone;
+                billingHelper.OnError += ShowRestoreResult;
             }
             // State is reloaded on each resume so that an e-mail changed on the e-mail screen
             // shows up on return.
@@ -112,6 +114,7 @@ namespace ZalleTo.Droid
             xform.updateEmail += HandleUpdateEmail;
             xform.updatePassword += HandleUpdatePassword;
             xform.manageBilling += HandleManageBilling;
+            xform.restoreSubscription += HandleRestoreSubscription;
             xform.signout += HandleSignout;
             xform.clearHistory += HandleClearHistory;
             xform.stepByStep.Text = GetString(Resource.String.label_24);
@@ -199,6 +202,31 @@ namespace ZalleTo.Droid
         void HandleManageBilling(object sender, EventArgs e)
         {
             CancelSubscription();
+        }
+
+        void HandleRestoreSubscription(object sender, EventArgs e)
+        {
+            ShowLoading();
+            billingHelper.RestoreSubscription();
+        }
+
+        /// <summary>
+        /// OnUpdateDone also reports that nothing was found; only a redeemed purchase updates the form.
+        /// </summary>
+        void HandleRestoreDone(int msgId)
+        {
+            ShowRestoreResult(msgId);
+            if (msgId == Resource.String.SubscriptionPing_NowRedeemed)
+            {
+                xform.UpdateAfterRestore();
+            }
+        }
+
+        void ShowRestoreResult(int msgId)
+        {
+            HideLoading();
+            Snackbar.Make(clSnackbar, msgId, Snackbar.LengthLong)
+                    .SetAction(GetString(Resource.String.dismiss), (View) => { }).Show();
         }
 
         private void HandleSignout(object sender, EventArgs e)

@@ -200,6 +200,22 @@ namespace ZalleTo.Tests.Droid
             Assert.False(UserStateDTO.getLocal().isSignedIn());
         }
 
+        [Fact]
+        public void AccountSettingsRestoreFindsNoSubscriptionToRestore()
+        {
+            OpenSignIn();
+            Store.NewUser("restore@example.com", "abc123x", null);
+            SignIn("restore@example.com", "abc123x");
+            Run("menu action_account");
+            Assert.Contains("forms Label \"Restore subscription\"", Screen());
+
+            Run("tap Restore subscription");
+            var screen = Screen();
+            Assert.Contains("snackbar: No subscription was found to restore.", screen);
+            Assert.DoesNotContain("dialog", screen);
+            Assert.Contains("forms Label \"Off\"", screen);
+        }
+
         static string GoogleIdToken(string sub, string email)
         {
             Func<string, string> part = json => Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
