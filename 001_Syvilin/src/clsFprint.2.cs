@@ -270,13 +270,12 @@ namespace Syvilin
             else if (getString.StartsWith("PROOF"))
             {
                 // Make room to write proof
-                string[] proof = getString.Split(";;".ToCharArray());
+                string[] proof = getString.Split(new string[] { ";;" }, StringSplitOptions.None);
                 float labelWidth = 350;
 
 
-                // proof is split on each ';' character, not on the pair, so "PROOF;;a;;b" yields
-                // five elements with empty strings at 1 and 3. The statement must be at index 1
-                // and the reason at index 2.
+                // proof is split on the ";;" pair, so "PROOF;;a;;b" yields three elements. The
+                // statement must be at index 1 and the reason at index 2.
                 if (proof.Length > 1)
                 {
                     if (proof[1] == "Statement")
@@ -401,11 +400,9 @@ namespace Syvilin
                 if (printIt)
                 {
                     float saveX = X;
-                    // Splitting on a char array breaks the text at every single '<', 'S', 'E', 'P'
-                    // and '>', not at the whole "<<SEP>>" marker. Those letters inside a path
-                    // split it too, and each marker leaves empty pieces. Substring(5) needs
+                    // The text is split at the whole "<<SEP>>" marker. Substring(5) needs
                     // getString to be at least five characters long.
-                    string[] convertPaths = getString.Substring(5).Split("<<SEP>>".ToCharArray());
+                    string[] convertPaths = getString.Substring(5).Split(new string[] { "<<SEP>>" }, StringSplitOptions.None);
 
                     LowestY = Convert.ToInt32(Y);
                     // All pieces but the last two go to fLoadDrawString. The second-to-last goes
