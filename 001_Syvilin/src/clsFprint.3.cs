@@ -27,7 +27,7 @@ namespace Syvilin
                 System.Array.Resize(ref set_Geom.Point, i + 1);
                 // Each y is shifted by the current Y so the figure sits at the current line.
                 // "40,30" with Y = 100 becomes (40, 130).
-                XorY[1] = Convert.ToString(Convert.ToInt32(XorY[1]) + Y);
+                XorY[1] = Convert.ToString(Convert.ToInt32(Convert.ToInt32(XorY[1]) + Y));
                 set_Geom.Point[i] = new MWPoint(Convert.ToInt32(XorY[0]), Convert.ToInt32(XorY[1]));
                 // LowestY keeps the largest shifted y, which is the bottom edge of the figure
                 // drawn so far.
