@@ -348,7 +348,7 @@ namespace Syvilin
                     if ((inAbsStack == true))
                     {
                         inAbsStack = false;
-                        if (ParenStack[ParenStack.Count - 1].ToString() != "|")
+                        if (ParenStack.Count == 0 || ParenStack[ParenStack.Count - 1].ToString() != "|")
                         {
                             AddExplanation(" - The <C>|<c> is outside the opening <C>|<c>");
                             ErrLocs.Add(i);
@@ -543,7 +543,7 @@ namespace Syvilin
             for (int i = getPointerLoc - 1; i >= 0; i += -1)
             {
                 //Find beginning tag marker of WhatTag
-                if (((getString[i].ToString() == WhatTag.ToUpper()) & (i < getString.Length)))
+                if (((getString[i].ToString() == WhatTag.ToUpper()) & (i < getString.Length - 1)))
                 {
                     if ((getString[i + 1].ToString() == "[" | getString[i + 1].ToString() == ">"))
                     {
@@ -1267,7 +1267,7 @@ namespace Syvilin
                                 }
                                 else if ((System.Char.IsLetter(retStr[k])) & HowManyChars == 0)
                                 {
-                                    if (retStr[k + 1].ToString() == "]" & k > 3 && retStr.Substring(k - 4, 3).ToLower() == ("log"))
+                                    if ((k + 1 < retStr.Length && retStr[k + 1].ToString() == "]") & k > 3 && retStr.Substring(k - 4, 3).ToLower() == ("log"))
                                     {
                                         blnSubScript = true;
                                         HowManyChars = HowManyChars + 1;
