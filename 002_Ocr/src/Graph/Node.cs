@@ -366,9 +366,8 @@ namespace Ocr.Graph
                 for (int i = 0; i < result.Item2.Count; i++)
                 {
                     var nfiBefore = result.Item2[i].NeighborFormatItem;
-                    // Assumes each destination on the path has at least one out edge, which holds
-                    // for every edge except one that ends at a terminal node.
-                    var nfiAfter = result.Item2[i].DstNode.OutEdges.First().NeighborFormatItem;
+                    // A destination at a terminal node has no out edge, so nothing follows it.
+                    var nfiAfter = result.Item2[i].DstNode.OutEdges.FirstOrDefault()?.NeighborFormatItem;
                     var boxBefore = nfiBefore as Box ?? ((nfiBefore as Marker)?.Box);
                     var boxAfter = nfiAfter as Box ?? ((nfiAfter as Marker)?.Box);
                     
