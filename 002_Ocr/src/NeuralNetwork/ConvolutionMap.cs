@@ -12,11 +12,11 @@ namespace Ocr.NeuralNetwork
         public double bias;
         private int _offset;
         /// <summary>
-        /// Output side is the input width minus half the kernel. With a 32-wide input and kernel 5
-        /// that gives 32 - 2 = 30.
+        /// Output side is the input width minus the kernel plus one. With a 32-wide input and kernel 5
+        /// that gives 32 - 5 + 1 = 28.
         /// </summary>
         public ConvolutionMap( int kernalSize, params FeatureMap[] featureMaps )
-            : base( featureMaps.First().Width - kernalSize / 2 )
+            : base( featureMaps.First().Width - kernalSize + 1 )
         {
             KernalSize = kernalSize;
             InputFeatureMaps = featureMaps;
