@@ -62,7 +62,7 @@ namespace Ocr.NeuralNetwork
                 {
                     // Input is row-major: element i + j·Width fills column i of row j.
                     Values[ i, j ] = input[ i + j * Width ];
-                    _sums[ i, j ] = SigmoidDiff( input[ i + j * Width ] );
+                    _sums[ i, j ] = input[ i + j * Width ];
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace Ocr.NeuralNetwork
                 {
                     double val = Sigmoid( Values[ i, j ] );
                     double diff = target[ i, j ] - val;
-                    double dx = SigmoidDiff( val );
+                    double dx = SigmoidDiff( Values[ i, j ] );
                     Gradient[ i, j ] = dx * diff;
                 }
             }
