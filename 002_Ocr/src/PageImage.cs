@@ -425,9 +425,10 @@ namespace Ocr
         {
             // Rotation is rounded to a multiple of 90 and added to the current one, so 100 becomes
             // 90. Width and height are swapped for quarter turns.
-            Rotate = ((int)(Math.Round(newRotate / 90.0) * 90) + Rotate) % 360;
+            var roundedRotate = (int)(Math.Round(newRotate / 90.0) * 90);
+            Rotate = (roundedRotate + Rotate) % 360;
             if (Rotate == 360) Rotate = 0;
-            if (newRotate % 180 == 90)
+            if (roundedRotate % 180 == 90)
             {
                 var temp = Width;
                 Width = Height;
