@@ -387,9 +387,9 @@ namespace Ocr.Parser
                     return ast.Children[0].Value;
                 case "functionArg":
                     var arg = AstToInputFormat(ast.Children[0]);
-                    // The argument is parenthesized unless it already starts with "(" and ends
-                    // with ")". For example, "(a)+(b)" is left unwrapped.
-                    if (!arg.StartsWith("(") || !arg.EndsWith(")"))
+                    // The argument is parenthesized unless it is already a single group opened by
+                    // "(" and closed by the matching ")". For example, "(x)(y)" is wrapped.
+                    if (!IsSingleParenGroup(arg))
                     {
                         arg = "(" + arg + ")";
                     }
@@ -512,7 +512,7 @@ namespace Ocr.Parser
                     return ast.Children[0].Value;
                 case "functionArg":
                     var arg = AstToAsciiMath(ast.Children[0], inMatrix);
-                    if (!arg.StartsWith("(") || !arg.EndsWith(")"))
+                    if (!IsSingleParenGroup(arg))
                     {
                         arg = "(" + arg + ")";
                     }
@@ -541,6 +541,19 @@ namespace Ocr.Parser
                 return ast.Value;
             }
             return string.Join("", ast.Children.Select(x => AstToAsciiMath(x, inMatrix)));
+        }
+
+        private static bool IsSingleParenGroup(string s)
+        {
+            if (!s.StartsWith("(") || !s.EndsWith(")")) return false;
+            var depth = 0;
+            for (var i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '(') depth++;
+                else if (s[i] == ')') depth--;
+                if (depth == 0 && i < s.Length - 1) return false;
+            }
+            return true;
         }
 
         /// <summary>
