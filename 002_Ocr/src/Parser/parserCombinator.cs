@@ -239,6 +239,7 @@ namespace Ocr.Parser
             var ast = new AstNode(this.Name ?? "Repetition");
             int n = 0;
             ParserResult<T> parseResult;
+            bool moved = true;
             do
             {
                 parseResult = _parserToRepeat.Parse(input);
@@ -246,10 +247,11 @@ namespace Ocr.Parser
                 if (good != null)
                 {
                     ++n;
+                    moved = !ReferenceEquals(good.Input, input);
                     input = good.Input;
                     ast.Add(good.Ast);
                 }
-            } while (input.HasNext() && parseResult is GoodParserResult<T>);
+            } while (input.HasNext() && parseResult is GoodParserResult<T> && moved);
             if (n < _min)
             {
                 // Too few matches at end of input is reported as end of stream, otherwise as the
@@ -289,6 +291,7 @@ namespace Ocr.Parser
             int n = 0;
             ParserResult<T> parseResult = null;
             ParserResult<T> b_result;
+            bool moved = true;
             do
             {
                 b_result = _untilParser.Parse(input);
@@ -300,13 +303,14 @@ namespace Ocr.Parser
                     if (good != null)
                     {
                         ++n;
+                        moved = !ReferenceEquals(good.Input, input);
                         input = good.Input;
                         ast.Add(good.Ast);
                     }
                 }
 
                 // a condition: we want to keep going if the condition is false and we're not at the end
-            } while (input.HasNext() && !(b_result is GoodParserResult<T>) && parseResult is GoodParserResult<T>);
+            } while (input.HasNext() && !(b_result is GoodParserResult<T>) && parseResult is GoodParserResult<T> && moved);
             if (n < _min)
             {
                 if (!input.HasNext()) return new ErrorEndOfStreamParserResult<T>();
