@@ -114,14 +114,15 @@ namespace Ocr.RegEx
         }
 
         /// <summary>
-        /// Merges the explicit token transitions of all member states. Each token's target also
-        /// includes that member's any-token targets, so "a" or "." from the same state both lead
+        /// Merges the explicit token transitions of all member states. Each non-whitespace token's
+        /// target also includes the any-token targets of every member, so "a" or "." both lead
         /// onward.
         /// </summary>
         Dictionary<string, NfaState> AllTransitions(NfaState state)
         {
             Dictionary<string, NfaState> ret = new Dictionary<string, NfaState>();
             var tables = state.Select(x => _table[x]);
+            var universalAll = new NfaState();
             foreach (var table in tables)
             {
 
@@ -137,10 +138,17 @@ namespace Ocr.RegEx
                         ret.Add(t.Key, total);
                     }
                     total.UnionWith(t.Value);
-                    if (universal != null)
-                    {
-                        total.UnionWith(universal);
-                    }
+                }
+                if (universal != null)
+                {
+                    universalAll.UnionWith(universal);
+                }
+            }
+            foreach (var kvp in ret)
+            {
+                if (!kvp.Key.Equals("\\s") && !kvp.Key.Equals("\\S"))
+                {
+                    kvp.Value.UnionWith(universalAll);
                 }
             }
 
