@@ -505,7 +505,7 @@ namespace ZalleTo
 
 			// The tutoring row changes only when the user holds the TutoringAccess role. Otherwise
 			// it keeps its previous text.
-			if (userState.HasRole (UserRoles.TutoringAccess)) {
+			if (tutoringInfo != null && userState.HasRole (UserRoles.TutoringAccess)) {
 				tutoringInfo.TextColor = syvilinGreen;
 				tutoringInfo.Text = Globals.GetLocalizedString("account_on");
 			}
