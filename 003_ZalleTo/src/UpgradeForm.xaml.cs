@@ -337,6 +337,8 @@ namespace ZalleTo
 
             if (isUpgradeFromSBS)
             {
+                upgradeCurrentPlan = new Label { TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center, FontSize = GetFontSize(14) };
+                upgradeNewPlan = new Label { TextColor = Color.Black, HorizontalOptions = LayoutOptions.Center, FontSize = GetFontSize(14) };
                 stackUpgrade.Children.Add(upgradeCurrentPlan);
                 stackUpgrade.Children.Add(upgradeNewPlan);
             }
