@@ -269,6 +269,7 @@ namespace ZalleTo
             };
 
             topStack.Children.Add(upgradeButton);
+            topStack.Children.Add(grid2);
 
             var mainStack = topStack;
             // The ScrollView lets the whole stack scroll on screens shorter than its content.
