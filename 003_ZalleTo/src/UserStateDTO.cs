@@ -131,7 +131,7 @@ namespace ZalleTo
                 else if (list.Count == 0)
                 {
                     _userstate.saveLocal();
-                    return getLocal();
+                    return _userstate;
                 }
             }
             catch (Exception ex)
