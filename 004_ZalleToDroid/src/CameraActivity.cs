@@ -143,7 +143,7 @@ namespace ZalleTo.Droid
 
             // The loading indicator is shown right after the still request is queued. It stays up
             // until this screen finishes or is replaced.
-            tvShutter.Click += (a, b) => { CaptureStill(); ShowLoading(); };
+            tvShutter.Click += (a, b) => { if (captureSession == null) { return; } CaptureStill(); ShowLoading(); };
 
             layTutorial.Click += (a, b) => { HideTutorial(); };
         }
@@ -418,7 +418,7 @@ namespace ZalleTo.Droid
             tvFlash.Text = useFlash ? strFlashOn : strFlashOff;
             // The repeating request is rebuilt, so the new flash mode takes effect on the running
             // session.
-            BeginPreview(captureSession);
+            if (captureSession != null) { BeginPreview(captureSession); }
         }
 
         /// <summary>
