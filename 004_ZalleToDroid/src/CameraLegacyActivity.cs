@@ -271,7 +271,7 @@ namespace ZalleTo.Droid
         protected override void OnStop()
         {
             base.OnStop();
-            _cameraPreview.Stop();
+            _cameraPreview?.Stop();
         }
 
         protected override void OnResume()
