@@ -125,6 +125,8 @@ namespace ZalleTo.Droid
                     return;
                 }
                 UpdateTorch();
+                if (_Camera == null)
+                    return;
             }
             else
             {
@@ -332,7 +334,7 @@ namespace ZalleTo.Droid
                 // or times out.
                 CaptureBuffer = (byte[])data.Clone();
                 _capture = CaptureStates.CaptureFocus;
-                _timeCaptureFocus.Start();
+                _timeCaptureFocus.Restart();
                 _Camera.AutoFocus(this);
             }
             else if (_capture == CaptureStates.CaptureFocusDone || (_capture == CaptureStates.CaptureFocus && _timeCaptureFocus.ElapsedMilliseconds > CameraPreview.TimeToCaptureFocus))
@@ -374,12 +376,12 @@ namespace ZalleTo.Droid
             if (_Camera == null)
                 HasTorch = false;
 
-            var p = _Camera.GetParameters();
+            var p = _Camera?.GetParameters();
 
-            if (p.FlashMode == null)
+            if (p?.FlashMode == null)
                 HasTorch = false;
 
-            var supportedFlashModes = p.SupportedFlashModes;
+            var supportedFlashModes = p?.SupportedFlashModes;
             if (supportedFlashModes == null || supportedFlashModes.Count == 0 || (supportedFlashModes.Count == 1 && supportedFlashModes[0] == "off"))
                 HasTorch = false;
 
