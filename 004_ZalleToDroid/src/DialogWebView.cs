@@ -42,13 +42,13 @@ namespace ZalleTo.Droid
             settings.JavaScriptEnabled = true;
             settings.BuiltInZoomControls = false;
             settings.SetSupportZoom(false);
-            settings.AllowFileAccessFromFileURLs = true;
+            settings.AllowFileAccessFromFileURLs = false;
             settings.DomStorageEnabled = true;
             settings.SetSupportMultipleWindows(true);
 
-            // File URLs may load other file and remote content, which local HTML pages need.
+            // Script in file URLs may not read content from other origins.
             if ((int)Build.VERSION.SdkInt >= 16) {
-                settings.AllowUniversalAccessFromFileURLs = true;
+                settings.AllowUniversalAccessFromFileURLs = false;
             }
             
             // Remote WebView debugging is turned on only in debuggable builds.
