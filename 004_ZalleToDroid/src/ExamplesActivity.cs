@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -88,12 +89,13 @@ namespace ZalleTo.Droid
 
         protected void LoadExamples()
         {
-            // The network call runs inside RunOnUiThread, so the UI is blocked until it returns.
-            RunOnUiThread(() => {
-                ShowLoading();
+            // The network call runs on a background thread; results are shown on the UI thread.
+            Task.Run(() => {
+                RunOnUiThread(() => ShowLoading());
 
                 APIResult req = GetExamples();
 
+                RunOnUiThread(() => {
                 switch(req.status)
                 {
                     case APIResultCode.success:
@@ -110,6 +112,7 @@ namespace ZalleTo.Droid
                 }
 
                 HideLoading();
+                });
             });
         }
 
@@ -125,8 +128,8 @@ namespace ZalleTo.Droid
             NodeHolder nodeHolder = JsonConvert.DeserializeObject<NodeHolder>(_data);
 
 
-            // An empty node list shows the no-topics message and leaves nodeList null, so search
-            // typing afterwards would fail.
+            // An empty node list shows the no-topics message and leaves nodeList null; search
+            // typing afterwards then has nothing to filter.
             if(nodeHolder.nodes.Count == 0)
             {
                 RunOnUiThread(() =>
@@ -150,6 +153,8 @@ namespace ZalleTo.Droid
         {
             // Case-insensitive substring match on the translated name; an empty text keeps every
             // chapter with a translation, and untranslated ones are always dropped.
+            if(nodeList == null)
+                return;
             this.filteredNodeList = nodeList.Where(x => !string.IsNullOrWhiteSpace(x.translated) && x.translated.ToLower().Contains(text.ToLower())).ToList();
 
             BuildChapterList();
