@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -69,8 +70,8 @@ namespace ZalleTo.Droid {
 
 		private void FilterExamples(string text = "") {
 			// A case-insensitive substring match, so an empty search keeps every topic. A topic
-			// with a null translated value throws here.
-			filteredTopics = topics.Where(x => x.translated.ToLower().Contains(text.ToLower())).ToList();
+			// with a null translated value is matched as an empty title.
+			filteredTopics = topics.Where(x => (x.translated ?? "").ToLower().Contains(text.ToLower())).ToList();
 			Populate();
 		}
 
@@ -80,7 +81,7 @@ namespace ZalleTo.Droid {
 			chapterList.Clear();
 
 			// Blank titles are skipped, so chapterList can be shorter than filteredTopics. Row
-			// positions then stop matching filteredTopics in OnItemClick.
+			// positions therefore index chapterList in OnItemClick.
 			foreach (var topic in filteredTopics) {
 				if (!string.IsNullOrWhiteSpace(topic.translated)) {
 					chapterList.Add(new ExampleChapter {
@@ -97,21 +98,22 @@ namespace ZalleTo.Droid {
 		}
 
 		public override void OnItemClick(AdapterView parent, View view, int position, long id) {
-			// The position indexes filteredTopics and not chapterList, so the two agree only when
-			// no blank titles were dropped.
-			GenerateExample(filteredTopics[position].value, filteredTopics[position].translated);
+			// The position indexes chapterList, which matches the rows shown by the adapter.
+			GenerateExample(chapterList[position].topicid, chapterList[position].chapter);
 		}
 
 		private void GenerateExample(string topicid, string translated) {
-			// The API call runs between ShowLoading and HideLoading, and the result is handled
-			// after loading is hidden.
+			// The API call runs on a background thread between ShowLoading and HideLoading, and the
+			// result is handled on the UI thread after loading is hidden.
 			ShowLoading();
+			Task.Run(() => {
 			APIResult result = API.generateExample(new generateExampleRequestData {
 				subject = Config.Get("subject"),
 				category = translated,
 				topicid = topicid,
 				culture = Globals.GetCulture()
 			});
+			RunOnUiThread(() => {
 			HideLoading();
 
 			// Only a success returns a result to the caller and closes the screen. Errors and lost
@@ -132,6 +134,8 @@ namespace ZalleTo.Droid {
 					Snackbar.Make(clSnackbar, GetString(Resource.String.backend_error), Snackbar.LengthLong).Show();
 					break;
 			}
+			});
+			});
 		}
 	}
 }
