@@ -22,14 +22,26 @@ namespace ZalleTo.Droid
 
         private DialogWebView LoginViewport;
 
+        public FacebookLoginDialogFragment() : base()
+        {
+        }
+
         public FacebookLoginDialogFragment(string url) : base()
         {
             Url = url;
+            var args = new Bundle();
+            args.PutString("url", url);
+            Arguments = args;
         }
 
         public override Android.App.Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+
+            if (Url == null && Arguments != null)
+            {
+                Url = Arguments.GetString("url");
+            }
 
             // Get the layout inflater
             var inflater = (LayoutInflater)Activity.GetSystemService(Context.LayoutInflaterService);
