@@ -82,9 +82,10 @@ namespace ZalleTo.Droid
             if(formHelper.Validate())
             { 
                 ShowLoading();
-				// The call runs synchronously on the UI thread; the method is async but never
-				// awaits.
-				BaseResponse result = API.forgotPassword(new forgotPasswordData{ email = txtEmail.Text });
+				// The call runs on a background thread and is awaited, so the UI thread stays
+				// free.
+				string email = txtEmail.Text;
+				BaseResponse result = await System.Threading.Tasks.Task.Run(() => API.forgotPassword(new forgotPasswordData{ email = email }));
                 HideLoading();
 
 				switch(result.status)

@@ -169,6 +169,14 @@ namespace Android.Runtime
             }
         }
 
+        /// <summary>The UI thread's context, as Android's main looper has one: an await begun there goes on in the UI queue.</summary>
+        sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { AndroidHost.Post(() => d(state)); }
+        }
+
+        static readonly UiContext uiContext = new UiContext();
+
         /// <summary>Work off the UI thread that the pump waits for (page loads, JavaScript interface calls).</summary>
         public static void RunInBackground(Func<Task> work)
         {
@@ -196,10 +204,12 @@ namespace Android.Runtime
                 }
                 ran = true;
                 bool outer = pumping;
+                var outerContext = SynchronizationContext.Current;
                 pumping = true;
+                SynchronizationContext.SetSynchronizationContext(uiContext);
                 try { next.Action(); }
                 catch (Exception e) { if (!AndroidEnvironment.RaiseUnhandled(e)) Record("crash", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
-                finally { pumping = outer; }
+                finally { pumping = outer; SynchronizationContext.SetSynchronizationContext(outerContext); }
             }
         }
 
