@@ -65,16 +65,18 @@ namespace ZalleTo.Droid
         {
             base.OnElementChanged(e);
 
-            // Hooked before the null check and added again on each element change, so handlers can
-            // pile up.
-            Element.PropertyChanged += (_s, _e) => {
-                Invalidate();
-            };
+            // The handler is moved from the old element to the new one, so only one stays hooked.
+            if (e.OldElement != null)
+            {
+                e.OldElement.PropertyChanged -= InvalidateOnPropertyChanged;
+            }
 
             if (e.NewElement == null)
             {
                 return;
             }
+
+            e.NewElement.PropertyChanged += InvalidateOnPropertyChanged;
 
             Button = (e.NewElement as IconButton);
 
@@ -87,6 +89,11 @@ namespace ZalleTo.Droid
             iconPaint.SetTypeface(IconButtonRenderer.SyvilinOne);
             // The glyph is 90% of a 50dp box; at density 2.0, 100px gives 90px text.
             iconPaint.TextSize = pixels * 0.9f;
+        }
+
+        private void InvalidateOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            Invalidate();
         }
 
         protected override void OnDraw(Canvas canvas)
