@@ -293,6 +293,11 @@ namespace ZalleTo.Droid
                     popup.Hide();
                     break;
 
+                case MotionEventActions.Cancel:
+                    keyboard.downKeyId = "";
+                    popup.Hide();
+                    break;
+
                 default:
                     return false;
             }
