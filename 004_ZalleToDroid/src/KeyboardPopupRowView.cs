@@ -223,6 +223,7 @@ namespace ZalleTo.Droid
 
             int num = x / keyWidth;
             if (num >= ChildCount) { num = ChildCount - 1; }
+            if (num < 0) { num = 0; }
             KeyPopupView pv = (KeyPopupView)GetChildAt(num);
             // Nothing changes while the finger stays on the key that is already active.
             if (activeKey != null && activeKey.state.Id == pv.state.Id)
