@@ -97,11 +97,11 @@ namespace ZalleTo.Droid
 			{
 				// Tablets get 10% side padding. Past max dp, the content is centred instead:
 				// (pixels.X - max) / 2, e.g. (1600 - 1000) / 2 = 300. That second formula
-				// subtracts a dp value from a pixel count.
+				// converts max from dp to pixels first.
 				int padding = Convert.ToInt16(pixels.X * 0.1);
 				if(dp.X > max)
 				{
-					padding = Convert.ToInt16((pixels.X - max) / 2);
+					padding = Convert.ToInt16((pixels.X - ConvertDpToPixels(max)) / 2);
 				}
 				ll.SetPadding(padding, 15, padding, 0);
 			}
