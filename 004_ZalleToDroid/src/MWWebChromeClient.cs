@@ -29,12 +29,13 @@ namespace ZalleTo.Droid
 		}
 
 		/// <summary>
-		/// Returns true without calling Confirm or Cancel on the result.
+		/// Returning true marks the confirm handled; Cancel releases the paused script.
 		/// </summary>
 		public override bool OnJsConfirm (WebView view, string url, string message, JsResult result)
 		{
 			activity.RunOnUiThread (() => {
 			});
+			result.Cancel ();
 			return true;
 		}
 	}
