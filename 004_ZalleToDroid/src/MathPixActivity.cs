@@ -23,6 +23,7 @@ namespace ZalleTo.Droid
         public const int ActivityId = 54;
 
         MathPixForm xForm;
+        EventHandler<RaiseThrowableEventArgs> unhandledExceptionHandler;
         protected bool InPreTutorSession;
         protected bool InTutorSession;
         protected override void OnCreate(Bundle bundle)
@@ -34,11 +35,12 @@ namespace ZalleTo.Droid
             // present, or this throws.
             InPreTutorSession = (Intent.Extras.GetString("InPreTutorSession") ?? "").Equals("True");
             InTutorSession = (Intent.Extras.GetString("InTutorSession") ?? "").Equals("True");
-            // Marks every unhandled Android exception as handled for the whole process, not just
-            // this screen, and adds another handler each time it is created.
-            AndroidEnvironment.UnhandledExceptionRaiser += (sender, raiseThrowableEventArgs) => {
+            // Marks every unhandled Android exception as handled for the whole process while this
+            // screen exists; the handler is removed on destroy.
+            unhandledExceptionHandler = (sender, raiseThrowableEventArgs) => {
                 raiseThrowableEventArgs.Handled = true;
             };
+            AndroidEnvironment.UnhandledExceptionRaiser += unhandledExceptionHandler;
 
             SetContentView(Resource.Layout.MathPix);
 
@@ -85,6 +87,12 @@ namespace ZalleTo.Droid
             var nativeView = XForms.ConvertFormsToNative(xForm, newRect, Resources.DisplayMetrics.Density);
             nativeView.ContentDescription = GetString(Resource.String.content_capture);
             container.AddView(nativeView);
+        }
+
+        protected override void OnDestroy()
+        {
+            AndroidEnvironment.UnhandledExceptionRaiser -= unhandledExceptionHandler;
+            base.OnDestroy();
         }
     }
 }
