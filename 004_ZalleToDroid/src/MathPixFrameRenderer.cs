@@ -39,21 +39,24 @@ namespace ZalleTo.Droid
         {
             base.OnElementChanged(e);
 
-            // Subscribes before the null check, using Element rather than e.NewElement, and adds a
-            // handler on every element change.
-            Element.PropertyChanged += (_s, _e) =>
-            {
-                Invalidate();
-            };
-
             if (e.NewElement == null)
             {
                 return;
             }
 
+            // Subscribes to the new element, and adds a handler on every element change.
+            e.NewElement.PropertyChanged += (_s, _e) =>
+            {
+                Invalidate();
+            };
+
             frame = e.NewElement as MathPixFrame;
-            // A file that fails to decode leaves bitmap null, and the width check throws.
+            // A file that fails to decode leaves bitmap null, and nothing is drawn.
             bitmap = BitmapFactory.DecodeFile(frame.Form.ImageFilepath, new BitmapFactory.Options());
+            if (bitmap == null)
+            {
+                return;
+            }
             // Landscape images are turned 90° to portrait and saved over the original file at JPEG
             // quality 100, so the form's image size matches what is drawn.
             if(bitmap.Width > bitmap.Height)
