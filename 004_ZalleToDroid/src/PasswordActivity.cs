@@ -13,6 +13,7 @@ using Android.Content.Res;
 
 using ZalleTo.Droid.Helpers;
 using Android.Util;
+using System.Threading.Tasks;
 
 namespace ZalleTo.Droid
 {
@@ -84,30 +85,39 @@ namespace ZalleTo.Droid
 
             var userId = UserStateDTO.getLocal().userId;
             string userIdStr = userId.ToString();
+            string curPassword = txtCurPassword.Text;
+            string newPassword = txtNewPassword.Text;
+            string newPassword2 = txtNewPassword2.Text;
 
-            var response = API.updatePasswordSettings(new updatePasswordSettingsData()
+            Task.Run(() =>
             {
-                userid = userIdStr,
-                password = txtCurPassword.Text,
-                newpassword = txtNewPassword.Text,
-                newpasswordcheck = txtNewPassword2.Text
+                var response = API.updatePasswordSettings(new updatePasswordSettingsData()
+                {
+                    userid = userIdStr,
+                    password = curPassword,
+                    newpassword = newPassword,
+                    newpasswordcheck = newPassword2
+                });
+
+                RunOnUiThread(() =>
+                {
+                    HideLoading();
+
+                    switch (response.status)
+                    {
+                        case ResponseStatuses.Failure:
+                            HandleFailure(response.messageId);
+                            break;
+                        case ResponseStatuses.Success:
+                            SetResult(Result.Ok);
+                            Finish();
+
+                            break;
+                        default:
+                            break;
+                    }
+                });
             });
-
-            HideLoading();
-
-            switch (response.status)
-            {
-                case ResponseStatuses.Failure:
-                    HandleFailure(response.messageId);
-                    break;
-                case ResponseStatuses.Success:
-                    SetResult(Result.Ok);
-                    Finish();
-
-                    break;
-                default:
-                    break;
-            }
         }
     }
 }
