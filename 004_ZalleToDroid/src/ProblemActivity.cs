@@ -1244,6 +1244,7 @@ namespace ZalleTo.Droid
                 // A null parse result becomes an empty string, so the emptiness check below covers
                 // both cases.
                 CaptureResult = NeighborFormatParser.AsciiMath(response) ?? "";
+                DidOcr = CaptureResult != "";
                 if (CaptureResult == "")
                 {
                     Snackbar.Make(clSnackbar, Resource.String.could_not_read, (int)ToastLength.Short).Show();
