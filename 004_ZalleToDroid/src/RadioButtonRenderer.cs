@@ -38,12 +38,12 @@ namespace ZalleTo.Droid {
 
 		protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e) {
 			base.OnElementChanged(e);
-			// Redraws on every element property change so the checked state shows at once.
-			Element.PropertyChanged += delegate (object _s, PropertyChangedEventArgs _e) {
-				Invalidate();
-			};
 			if (e.NewElement == null)
 				return;
+			// Redraws on every element property change so the checked state shows at once.
+			e.NewElement.PropertyChanged += delegate (object _s, PropertyChangedEventArgs _e) {
+				Invalidate();
+			};
 
 			rb = e.NewElement as RadioButton;
 			var control = Control;
