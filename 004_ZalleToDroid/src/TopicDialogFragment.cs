@@ -131,7 +131,10 @@ namespace ZalleTo.Droid
                 // topicList is cleared before each full rebuild because GetTextList appends to it
                 // rather than replacing it.
                 topicList = null;
-                Topics.topics = searchCache.topics;
+                if (searchCache != null)
+                {
+                    Topics.topics = searchCache.topics;
+                }
                 BuildList(Topics);
             }
 
@@ -146,6 +149,10 @@ namespace ZalleTo.Droid
         void searchBoxChanged()
         {
             string newText = ((TextView)searchBox).Text;
+            if (searchCache == null)
+            {
+                return;
+            }
             topicList = null;
             if (newText == "")
             {
