@@ -140,6 +140,7 @@ namespace ZalleTo.Droid
 		{
 			activity.Chat.Publish("apps/tutorial/dismiss");
 			activity.tutorial = null;
+			base.OnDismiss(d);
 		}
 
 		/// <summary>
@@ -317,7 +318,7 @@ namespace ZalleTo.Droid
 					CurState = TutorialState.OCR;
 					break;
 				case TutorialState.Editor:
-					CurState = TutorialState.OCR;
+					CurState = Globals.isEnglish() ? TutorialState.Voice : TutorialState.OCR;
 					break;
 				case TutorialState.Submit:
 					CurState = TutorialState.Editor;
