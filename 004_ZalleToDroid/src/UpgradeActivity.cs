@@ -64,7 +64,7 @@ namespace ZalleTo.Droid {
 			base.OnCreate(savedInstanceState);
 
 			// Marks every unhandled Android exception as handled, so a failure anywhere while this
-			// screen is alive does not end the process.
+			// screen is alive does not end the process. The handler is removed on destroy.
 			AndroidEnvironment.UnhandledExceptionRaiser += HandleError;
 
 			// Either link in the chain may be null when the activity was started without extras;
@@ -119,6 +119,12 @@ namespace ZalleTo.Droid {
             }
 
             base.OnStop();
+        }
+
+        protected override void OnDestroy()
+        {
+            AndroidEnvironment.UnhandledExceptionRaiser -= HandleError;
+            base.OnDestroy();
         }
 
         protected override void OnResume()
