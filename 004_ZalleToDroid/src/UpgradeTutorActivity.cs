@@ -99,6 +99,12 @@ namespace ZalleTo.Droid
             base.OnStop();
         }
 
+        protected override void OnDestroy()
+        {
+            AndroidEnvironment.UnhandledExceptionRaiser -= HandleError;
+            base.OnDestroy();
+        }
+
         protected override void OnResume()
         {
             base.OnResume();
