@@ -33,9 +33,8 @@ namespace ZalleTo.Droid {
 			viewGroup.LayoutParameters = layoutParams;
 
 			view.Layout(size);
-			// The layout bounds use size.X and size.Y as the right and bottom edges, not the width
-			// and height.
-			viewGroup.Layout(0, 0, (int)size.X, (int)size.Y);
+			// The layout bounds use the scaled width and height as the right and bottom edges.
+			viewGroup.Layout(0, 0, (int)(size.Width * density), (int)(size.Height * density));
 
 			return viewGroup;
 		}
