@@ -38,13 +38,13 @@ namespace ZalleTo.Droid {
 
 		protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Button> e) {
 			base.OnElementChanged(e);
-			// Any property change on the element redraws the control, so the checked state shows
-			// at once. The handler is added before the null check, using the current Element.
-			Element.PropertyChanged += delegate (object _s, PropertyChangedEventArgs _e) {
-				Invalidate();
-			};
 			if (e.NewElement == null)
 				return;
+			// Any property change on the element redraws the control, so the checked state shows
+			// at once.
+			e.NewElement.PropertyChanged += delegate (object _s, PropertyChangedEventArgs _e) {
+				Invalidate();
+			};
 
 			cb = e.NewElement as Checkbox;
 			var control = Control;
