@@ -58,6 +58,20 @@ namespace ZalleTo.Tests.Syvilin
             Assert.Equal(den.Y, f.saveBottomY, 3);
         }
 
+        [Fact]
+        public void FPrintDrawsTheFigureAndTheGivenFactsOfADrawToken()
+        {
+            Recorder g = new Recorder();
+            // A fractional Y, as after measured text, shifts the points by the rounded amount.
+            clsFprint f = new clsFprint { X = 10, Y = 10.5F };
+            f.fPrint("<Z>DRAW,20,0:60,30;;;A:B;;;;;;False;;;Line;;;;;;0;;;<<SEP>>AB=50<<SEP>><z>", g);
+
+            Assert.Equal((60F, 40F, 20F, 10F), g.Lines[0]);
+            Assert.Equal(new[] { ("A", 15F, 15F), ("B", 55F, 45F) }, g.Strings.Take(2).Select(s => (s.Text, s.X, s.Y)));
+            // Below the figure comes the underlined "Given:" heading and then each fact.
+            Assert.Equal("Given: AB=50", string.Concat(g.Strings.Skip(2).Select(s => s.Text)));
+        }
+
         private static clsFprint Checker()
         {
             return new clsFprint { AllowedKeyString = "0123456789x+-*/=<>?()^|." };
