@@ -32,6 +32,15 @@ namespace ZalleTo.Tests.Ocr
         }
 
         [Fact]
+        public void AnInstructionWordBeforeTheEquationIsLeftOut()
+        {
+            var tokens = Read("find y=2x");
+
+            Assert.Equal("startExpression y = 2 x endExpression", tokens);
+            Assert.Equal("y=2x", NeighborFormatParser.AsciiMath(tokens));
+        }
+
+        [Fact]
         public void BlankPageReadsAsNothing()
         {
             var page = new PageImage(DrawnExpression.Draw(""), DrawnExpression.Width, DrawnExpression.Height, Engine.Shared);
