@@ -115,7 +115,7 @@ namespace ZalleTo.Tests.Droid
         }
 
         /// <summary>An anonymous subscriber: the account a validated anonymous purchase makes (a test's own call), on this install.</summary>
-        static void BecomeAnonymousSubscriber()
+        internal static void BecomeAnonymousSubscriber()
         {
             var u = Store.NewAnonymousSubscriber(Config.Get("anonUserId"));
             var state = new UserStateDTO { userId = u.UserId, token = u.Token };

@@ -51,6 +51,20 @@ namespace ZalleTo.Tests.Droid
         }
 
         [Fact]
+        public void ASubscriberGetsThePlanUpgradeInsteadOfTheMonthlyAndAnnualChoice()
+        {
+            Launch(config: Tutorialless);
+            Run("js PageLoaded");
+            AccountTests.BecomeAnonymousSubscriber();
+            Run("menu action_upgrade");
+            var screen = Screen();
+            Assert.StartsWith("activity UpgradeActivity", screen);
+            Assert.Contains("forms Button \"Upgrade plan\"", screen);
+            Assert.DoesNotContain("$39.99/year", screen);
+            Assert.DoesNotContain("crash", screen);
+        }
+
+        [Fact]
         public void APurchaseWhoseSignatureIAPVerifyRejectsIsNotSentToSubscribeApps()
         {
             var purchase = new InAppBillingPurchase { Id = "GPA.0000-0000-0000-00001", ProductId = "monthlysteps", PurchaseToken = "token-" + Guid.NewGuid().ToString("N"), TransactionDateUtc = DateTime.UtcNow, State = PurchaseState.Purchased };
