@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using MWArray;
-using MTH;
-using SWQuickOps;
 using Math = System.Math;
 
 namespace Syvilin
