@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalleTo.Tests.Droid
 {
-    /// <summary>Accounts (issue 11): sign up, sign in, forgot password, Google and Facebook, create account, account settings.</summary>
+    /// <summary>Accounts: sign up, sign in, forgot password, Google and Facebook, create account, account settings.</summary>
     public class AccountTests : DroidTest
     {
         const string Tutorialless = "problemtutorialcomplete=true";

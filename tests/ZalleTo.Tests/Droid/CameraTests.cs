@@ -8,7 +8,7 @@ using ZalleTo.Tests.Ocr;
 
 namespace ZalleTo.Tests.Droid
 {
-    /// <summary>Photographing a problem (issue 10): camera, permission, crop, recognition by the backend's v3/latex.</summary>
+    /// <summary>Photographing a problem: camera, permission, crop, recognition by the backend's v3/latex.</summary>
     public class CameraTests : DroidTest
     {
         /// <summary>"2x+3=7" as ProblemActivity publishes it: Base64 of the UTF-8 text.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZalleTo.Tests.Droid
 {
-    /// <summary>Jobs the chat page opens (issue 9, jobs 7-12): rating, survey, share and invite, live tutor, interstitial, session expiry, the broadcast.</summary>
+    /// <summary>Jobs the chat page opens: rating, survey, share and invite, live tutor, interstitial, session expiry, the broadcast.</summary>
     public class ChatJobs2Tests : DroidTest
     {
         const string Tutorialless = "problemtutorialcomplete=true";

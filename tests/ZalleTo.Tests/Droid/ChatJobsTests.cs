@@ -7,7 +7,7 @@ using Xunit;
 namespace ZalleTo.Tests.Droid
 {
     /// <summary>
-    /// The jobs the chat page opens (issue 9, jobs 1-6): topics, steps, glossary, graph, examples, voice input.
+    /// The jobs the chat page opens: topics, steps, glossary, graph, examples, voice input.
     /// The page's calls are `js` lines; their JSON is written with single quotes, as Json.NET reads it.
     /// </summary>
     public class ChatJobsTests : DroidTest

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace ZalleTo.Tests.Droid
 {
-    /// <summary>The start (issue 8): splash, problem screen, keyboard, subjects, the first-run tutorial.</summary>
+    /// <summary>The start: splash, problem screen, keyboard, subjects, the first-run tutorial.</summary>
     public class StartTests : DroidTest
     {
         const string Tutorialless = "problemtutorialcomplete=true";

@@ -10,7 +10,7 @@ using ZalleTo.Droid;
 
 namespace ZalleTo.Tests.Droid
 {
-    /// <summary>Upgrade, billing, ads and About (issue 12); the billing stand-in answers unpaid.</summary>
+    /// <summary>Upgrade, billing, ads and About; the billing stand-in answers unpaid.</summary>
     public class UpgradeTests : DroidTest
     {
         const string Tutorialless = "problemtutorialcomplete=true";
