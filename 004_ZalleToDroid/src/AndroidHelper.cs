@@ -29,11 +29,6 @@ namespace ZalleTo.Droid
             return (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, dp, context.Resources.DisplayMetrics);
         }
 
-        public static int PixelsToDips(Context context, int dp)
-        {
-            return (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, dp, context.Resources.DisplayMetrics);
-        }
-
         public static void LogMessage(string tag, string msg)
         {
             string logMsg = System.Environment.NewLine + "*********************************************" + 

@@ -394,7 +394,7 @@ namespace ZalleTo.Droid
             SupportActionBar.SetHomeButtonEnabled(true);
             SupportActionBar.SetDisplayShowTitleEnabled(true);
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            SupportActionBar.Elevation = AndroidHelper.PixelsToDips(this,4);
+            SupportActionBar.Elevation = AndroidHelper.DipsToPixels(this,4);
         }
 
         protected void LoadSnackbar()

@@ -84,9 +84,9 @@ namespace ZalleTo.Droid
             lp.CopyFrom(dialog.Window.Attributes);
             lp.Width = WindowManagerLayoutParams.MatchParent;
 
-            // The dialog height is fixed at 350 converted through the helper; the width fills the
+            // The dialog height is fixed at 350 dips converted to pixels; the width fills the
             // screen.
-            lp.Height = AndroidHelper.PixelsToDips(Context, 350);
+            lp.Height = AndroidHelper.DipsToPixels(Context, 350);
             
             lp.Gravity = GravityFlags.Center;
             dialog.Window.Attributes = lp;
