@@ -179,7 +179,7 @@ namespace ZalleTo.Droid
                 LoadCamera(stSurface, stWidth, stHeight);
                 return;
             }
-            tvPreview.SurfaceTextureListener = (object)tvPreview as TextureView.ISurfaceTextureListener;
+            tvPreview.SurfaceTextureListener = tvPreview as TextureView.ISurfaceTextureListener;
         }
         /// <summary>
         /// The display rotation is applied to the view size first, because the preview size choice
