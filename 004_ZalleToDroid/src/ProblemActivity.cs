@@ -264,7 +264,7 @@ namespace ZalleTo.Droid
                         if (matches.Count != 0)
                         {
                             string bestOutput = matches[0];
-                            Chat.Publish("speechToText/result", new j<string, string>(bestOutput, "android_" + Android.OS.Build.VERSION.Release));
+                            Chat.Publish("speechToText/result", new { text = bestOutput, version = "android_" + Android.OS.Build.VERSION.Release });
                         }
                     }
 
@@ -547,7 +547,7 @@ namespace ZalleTo.Droid
             {
                 // Graphing sends the raw text; everything else sends Base64 UTF-8 together with
                 // the confidence.
-                Chat.Publish("ocr/mathpix", new m<string, double>(encodedText.ToString(), captureConfidence));
+                Chat.Publish("ocr/mathpix", new { text = encodedText, confidence = captureConfidence });
             }
             ShowKeyboard();
         }
@@ -564,11 +564,11 @@ namespace ZalleTo.Droid
 
         void SurveyDone(int responseId, int surveyId, string details)
         {
-            Chat.Publish("surveyText/surveySubmit", new n<int, int, string>(responseId, surveyId, details));
+            Chat.Publish("surveyText/surveySubmit", new { responseId, surveyId, details });
         }
 
         void SurveyCancel(int responseId, int surveyId) {
-            Chat.Publish("surveyText/surveyCancel", new p<int, int>(responseId, surveyId));
+            Chat.Publish("surveyText/surveyCancel", new { responseId, surveyId });
         }
 
         public void ShowMatrixDialog()
@@ -935,7 +935,7 @@ namespace ZalleTo.Droid
         {
             ViewportLoaded = true;
             Chat.Publish("apps/auth", UserStateDTO.getLocal());
-            Chat.Publish("apps/setCulture", new q<string, string>(Globals.GetCulture(), Globals.GetDeviceName()));
+            Chat.Publish("apps/setCulture", new { culture = Globals.GetCulture(), device = Globals.GetDeviceName() });
             HideLoading();
 
             //tutorial logic
