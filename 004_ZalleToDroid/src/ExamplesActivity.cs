@@ -40,7 +40,7 @@ namespace ZalleTo.Droid
         {
             // 18 is the request code used when opening ExamplesSubActivity; a result from there is
             // passed on and this screen closes too.
-            if(requestCode == 18 && (int)resultCode == (int)Result.Ok)
+            if(requestCode == 18 && resultCode == Result.Ok)
             {
                 SetResult(Result.Ok, data);
                 this.Finish();

@@ -151,8 +151,7 @@ namespace ZalleTo.Droid
             switch (requestCode)
             {
                 case 8: // capture result
-                    // -1 is the value of Result.Ok.
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         // Outside a tutor session only the OCR text is stored; the chat publish
                         // happens later in OnResume, once DidOcr is set. Inside a session, the raw
@@ -186,7 +185,7 @@ namespace ZalleTo.Droid
                     }
                     break;
                 case 17:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         // The example text and MathML are Base64-encoded UTF-8 before they are
                         // queued. They are sent to the chat only on the next OnResume.
@@ -204,7 +203,7 @@ namespace ZalleTo.Droid
                         Chat.Publish("apps/auth", UserStateDTO.getLocal());
                     break;
                 case 20: // authenticate and sync state, used when tapping the in-chat sign-in link
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         var user = UserStateDTO.getLocal();
                         Chat.Publish("apps/auth", user);
@@ -256,7 +255,7 @@ namespace ZalleTo.Droid
                     }
                     break;
                 case VOICE:
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         IList<string> matches = data.GetStringArrayListExtra(RecognizerIntent.ExtraResults);
                         // Only the first (best) match is sent, along with the platform and OS
@@ -1237,9 +1236,9 @@ namespace ZalleTo.Droid
 
             bitmapData = null;
             finalBitmap = null;
-            // Only a result of -1 (Result.Ok) turns the OCR response into CaptureResult; a
+            // Only Result.Ok turns the OCR response into CaptureResult; a
             // cancelled capture still runs OCR but its text is discarded.
-            if ((int)resultCode == -1)
+            if (resultCode == Result.Ok)
             {
                 // A null parse result becomes an empty string, so the emptiness check below covers
                 // both cases.

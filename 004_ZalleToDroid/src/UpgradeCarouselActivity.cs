@@ -68,7 +68,7 @@ namespace ZalleTo.Droid
 
 			if (requestCode == 2) 
 			{
-				if ((int)resultCode == (int)Result.Ok) 
+				if (resultCode == Result.Ok) 
 				{
 					UserStateDTO userState = UserStateDTO.getLocal ();
 					if (userState.hasSubscription ()) {
