@@ -166,7 +166,7 @@ namespace ZalleTo.Droid
                 offsetLeft = 0;
 
                 // We're going outside right of screen, correct
-                if (r > ((View)keyboard).MeasuredWidth)
+                if (r > keyboard.MeasuredWidth)
                 {
                     // If the popup would go past the right edge, it is shifted left by the extra
                     // keys plus three margins. Highlight adds keyWidth back when it maps touch

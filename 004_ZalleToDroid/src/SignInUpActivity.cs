@@ -184,7 +184,7 @@ namespace ZalleTo.Droid
             // Import
             ViewStub stub_import = FindViewById<ViewStub>(Resource.Id.viewstub_import);
             stub_import.LayoutResource = Resource.Layout.SignInUpAcitivty_legacy;
-            imported_stub = (View)stub_import.Inflate();
+            imported_stub = stub_import.Inflate();
             imported_stub.SetOnTouchListener(new KeyboardHideListener(this));
             // end import
 

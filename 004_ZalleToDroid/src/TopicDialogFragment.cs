@@ -100,8 +100,8 @@ namespace ZalleTo.Droid
             dialog.SetOnDismissListener(this);
             dialog.SetOnKeyListener(new OnKeyListener());
 
-            ((View)searchButton).Click += (a, b) => { searchButtonClick(); };
-            ((TextView)searchBox).AfterTextChanged += (object sender, AfterTextChangedEventArgs e) => { searchBoxChanged(); };
+            searchButton.Click += (a, b) => { searchButtonClick(); };
+            searchBox.AfterTextChanged += (object sender, AfterTextChangedEventArgs e) => { searchBoxChanged(); };
 
             return dialog;
         }
@@ -118,7 +118,7 @@ namespace ZalleTo.Droid
             searchVisible = !searchVisible;
             if (searchVisible)
             {
-                ((View)searchBox).Visibility = ViewStates.Visible;
+                searchBox.Visibility = ViewStates.Visible;
             }
             else
             {
@@ -126,8 +126,8 @@ namespace ZalleTo.Droid
                 // LoadTopicsForSearch to have run first, since searchCache would otherwise be
                 // null.
                 hideKeyboard(searchBox);
-                ((View)searchBox).Visibility = ViewStates.Gone;
-                ((TextView)searchBox).Text = "";
+                searchBox.Visibility = ViewStates.Gone;
+                searchBox.Text = "";
                 // topicList is cleared before each full rebuild because GetTextList appends to it
                 // rather than replacing it.
                 topicList = null;
@@ -148,7 +148,7 @@ namespace ZalleTo.Droid
 
         void searchBoxChanged()
         {
-            string newText = ((TextView)searchBox).Text;
+            string newText = searchBox.Text;
             if (searchCache == null)
             {
                 return;
@@ -212,7 +212,7 @@ namespace ZalleTo.Droid
 
             // While searching, the last row is always "don't see my topic", even when more pages
             // exist.
-            if (nextTopics.moreTopics && ((View)searchBox).Visibility != ViewStates.Visible)
+            if (nextTopics.moreTopics && searchBox.Visibility != ViewStates.Visible)
             {
                 topicList.Add(Activity.GetString(Resource.String.expandTopicList));
             }
@@ -269,7 +269,7 @@ namespace ZalleTo.Droid
             if  (!Chosen)
             {
                 // The search text is reported only while the box is visible; otherwise it is null.
-                string s = ((View)searchBox).Visibility == ViewStates.Visible ? ((TextView)searchBox).Text : null;
+                string s = searchBox.Visibility == ViewStates.Visible ? searchBox.Text : null;
                 OnTopicAbandoned(Expanded, s);
             }
         }
