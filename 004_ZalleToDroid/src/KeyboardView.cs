@@ -213,19 +213,19 @@ namespace ZalleTo.Droid
         {
 
             DisplayMetrics disp = new DisplayMetrics();
-            ((Activity)(Context as ProblemActivity)).WindowManager.DefaultDisplay.GetMetrics(disp);
+            (Context as ProblemActivity).WindowManager.DefaultDisplay.GetMetrics(disp);
 
-            // The names are crossed on purpose: the next test picks the small layout when the
-            // screen is wider than tall and the large layout otherwise.
-            int screenWidthPixels = disp.HeightPixels;
-            int screenHeightPixels = disp.WidthPixels;
+            // The next test picks the small layout when the screen is taller than wide and the
+            // large layout otherwise.
+            int screenHeightPixels = disp.HeightPixels;
+            int screenWidthPixels = disp.WidthPixels;
 
             if (type == KeyboardType.Qwerty)
             {
                 keyboard = keyboards.Qwerty;
                 keyboard.Type = KeyboardType.Qwerty;
             }
-            else if (screenHeightPixels < screenWidthPixels)
+            else if (screenWidthPixels < screenHeightPixels)
             {
                 keyboard = keyboards.Small;
                 keyboard.Type = KeyboardType.Small;
