@@ -240,26 +240,26 @@ namespace ZalleTo.Droid
             var point = new Point();
             display.GetSize(point);
 
-            bool isLandscape = (point.Y > point.X);
+            bool isPortrait = (point.Y > point.X);
             switch (display.Rotation)
             {
                 case SurfaceOrientation.Rotation0:
-                    if (isLandscape)
+                    if (isPortrait)
                         return ScreenOrientation.Portrait;
                     else
                         return ScreenOrientation.Landscape;
                 case SurfaceOrientation.Rotation90:
-                    if (isLandscape)
+                    if (isPortrait)
                         return ScreenOrientation.ReversePortrait;
                     else
                         return ScreenOrientation.Landscape;
                 case SurfaceOrientation.Rotation180:
-                    if (isLandscape)
+                    if (isPortrait)
                         return ScreenOrientation.ReversePortrait;
                     else
                         return ScreenOrientation.ReverseLandscape;
                 case SurfaceOrientation.Rotation270:
-                    if (isLandscape)
+                    if (isPortrait)
                         return ScreenOrientation.Portrait;
                     else
                         return ScreenOrientation.ReverseLandscape;

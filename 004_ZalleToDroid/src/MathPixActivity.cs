@@ -45,13 +45,13 @@ namespace ZalleTo.Droid
             SetContentView(Resource.Layout.MathPix);
 
             // capture width and height
-            var widthInDecimalPixels = LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.WidthPixels);
-            var heightInDecimalPixels = LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.HeightPixels);
+            var widthInDp = LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.WidthPixels);
+            var heightInDp = LayoutHelper.ConvertPixelsToDp(Resources.DisplayMetrics.HeightPixels);
             // create the form
             xForm = new MathPixForm(
                 true,
-                widthInDecimalPixels,
-                heightInDecimalPixels,
+                widthInDp,
+                heightInDp,
                 Resources.DisplayMetrics.WidthPixels,
                 Resources.DisplayMetrics.HeightPixels,
                 Intent.GetStringExtra("CaptureFilepath"),
@@ -79,7 +79,7 @@ namespace ZalleTo.Droid
                 this.SetResult(Result.Ok);
                 this.Finish();
             };
-            var newRect = new Xamarin.Forms.Rectangle(0, 0, widthInDecimalPixels, heightInDecimalPixels);
+            var newRect = new Xamarin.Forms.Rectangle(0, 0, widthInDp, heightInDp);
 
             // convert and add the form to the container
             var container = (LinearLayout) FindViewById(Resource.Id.mathPixFormCameraContainer);

@@ -1116,14 +1116,14 @@ namespace ZalleTo.Droid
         /// </summary>
         protected bool HasCameraPermissions()
         {
-            var configChanges = false;
+            var granted = false;
             if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.Camera) != Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, PermissionsCamera, RequestCameraId);
             }else {
-                configChanges = true;
+                granted = true;
             }
-            return configChanges;
+            return granted;
         }
 
         private bool HasReadWritePermissions()
