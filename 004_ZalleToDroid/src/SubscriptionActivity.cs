@@ -156,9 +156,9 @@ namespace ZalleTo.Droid
             UserStateDTO user = UserStateDTO.getLocal();
             // Password and e-mail controls are shown only for accounts with no Facebook id and no
             // Google id.
-            bool socialAccess = ((user.fbid == 0) && (string.IsNullOrEmpty(user.GoogleId)));
-            xform.updatePasswordLabel.IsVisible = socialAccess;
-            xform.updatePasswordButton.IsVisible = socialAccess;
+            bool hasPasswordLogin = ((user.fbid == 0) && (string.IsNullOrEmpty(user.GoogleId)));
+            xform.updatePasswordLabel.IsVisible = hasPasswordLogin;
+            xform.updatePasswordButton.IsVisible = hasPasswordLogin;
             xform.updateEmailButton.IsVisible = ((user.fbid == 0) && (string.IsNullOrEmpty(user.GoogleId)));
             // Shows the e-mail from the cached userState field, which is refreshed in OnResume.
             xform.emailLabel.Text = userState.email;
