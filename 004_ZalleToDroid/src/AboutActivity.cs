@@ -132,9 +132,8 @@ namespace ZalleTo.Droid
             // With no connection, a notice is shown and billing is never contacted.
             if (!DataSvcHelper.IsConnected())
             {
-                // A duration of 0 is Snackbar's indefinite length, so the notice stays until the
-                // user dismisses it.
-                Snackbar noInternetNotice = Snackbar.Make(clSnackbar, Resource.String.noInternetMsg, 0);
+                // The notice is shown for Snackbar's long duration.
+                Snackbar noInternetNotice = Snackbar.Make(clSnackbar, Resource.String.noInternetMsg, Snackbar.LengthLong);
                 // The cancel action exists only so the Snackbar shows a dismiss button.
                 noInternetNotice.SetAction(GetString(Resource.String.cancel), delegate
                 {
@@ -150,7 +149,7 @@ namespace ZalleTo.Droid
             Globals.TrackEvent("button", "touch", "restoresubscription", "");
             bHelper.OnUpdateDone += delegate (int msgId) {
                 HideLoading();
-                Snackbar successNotice = Snackbar.Make(clSnackbar, msgId, 0);
+                Snackbar successNotice = Snackbar.Make(clSnackbar, msgId, Snackbar.LengthLong);
                 successNotice.SetAction(GetString(Resource.String.cancel), delegate
                 {
                     //do nothing
@@ -161,7 +160,7 @@ namespace ZalleTo.Droid
             bHelper.OnError += delegate (int msgId)
             {
                 HideLoading();
-                Snackbar noSuccessNotice = Snackbar.Make(clSnackbar, msgId, 0);
+                Snackbar noSuccessNotice = Snackbar.Make(clSnackbar, msgId, Snackbar.LengthLong);
                 // On failure, the action opens the help site instead of just dismissing the
                 // notice.
                 noSuccessNotice.SetAction(GetString(Resource.String.help), delegate

@@ -30,7 +30,7 @@ namespace ZalleTo.Droid
 		/// </summary>
 		public async Task<string> ProcessBitmapAsync(byte[] grayscale, int width, int height, int rotation)
 		{
-            RecognitionEngine engine = new RecognitionEngine((string)null);
+            RecognitionEngine engine = new RecognitionEngine();
             try
             {
                 var image = new PageImage(grayscale, width, height, engine, rotation, false);

@@ -1246,7 +1246,7 @@ namespace ZalleTo.Droid
                 DidOcr = CaptureResult != "";
                 if (CaptureResult == "")
                 {
-                    Snackbar.Make(clSnackbar, Resource.String.could_not_read, (int)ToastLength.Short).Show();
+                    Snackbar.Make(clSnackbar, Resource.String.could_not_read, Snackbar.LengthLong).Show();
                 }
             }
         }

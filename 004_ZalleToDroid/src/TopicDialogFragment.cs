@@ -288,7 +288,7 @@ namespace ZalleTo.Droid
         {
             Activity.RunOnUiThread(() => {
                 var inputManager = (InputMethodManager)(Xamarin.Forms.Forms.Context.GetSystemService(Context.InputMethodService));
-                inputManager.HideSoftInputFromWindow(field.WindowToken, (HideSoftInputFlags)0);
+                inputManager.HideSoftInputFromWindow(field.WindowToken, HideSoftInputFlags.None);
             });
         }
 
