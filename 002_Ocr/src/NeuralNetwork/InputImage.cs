@@ -17,8 +17,8 @@ namespace Ocr.NeuralNetwork
         public static byte[] BoxToMNIST( PageImage pi, Box box )
         {
             // Produces a 28×28 row-major byte glyph, with ink bright and background 0.
-            int width = 28;
-            int height = 28;
+            int width = MnistSide;
+            int height = MnistSide;
             int count = width * height;
 
             byte[] unpadded = new byte[ count ];
@@ -29,8 +29,8 @@ namespace Ocr.NeuralNetwork
             int boxWidth = box.Width();
             int boxHeight = box.Height();
 
-            int endy = 27;
-            int endx = 27;
+            int endy = MnistSide - 1;
+            int endx = MnistSide - 1;
             int starty = 0;
             int startx = 0;
 
@@ -63,9 +63,9 @@ namespace Ocr.NeuralNetwork
             }
 
 
-            // The names are swapped: min collects the brightest value and max the darkest.
-            byte min = 0;
-            byte max = 255;
+            // brightest collects the largest inverted value and darkest the smallest.
+            byte brightest = 0;
+            byte darkest = 255;
             for( int y = starty ; y <= endy ; y++ )
             {
                 double cy = y * pixelWidth + yTop;
@@ -77,21 +77,21 @@ namespace Ocr.NeuralNetwork
                     // Inverts the page sample so that dark ink becomes a high value. The cast
                     // assumes the sample is in 0..255.
                     byte v = (byte)( 255 - unpx );
-                    if( v > min )
+                    if( v > brightest )
                     {
-                        min = v;
+                        brightest = v;
                     }
 
-                    if( v < max )
+                    if( v < darkest )
                     {
-                        max = v;
+                        darkest = v;
                     }
 
                     unpadded[ x + y * MnistSide ] = v;
                 }
             }
 
-            int diff = min - max;
+            int diff = brightest - darkest;
 
             // Stretches the contrast so the range spans 0..255. It is skipped when every pixel is
             // equal, which avoids dividing by zero, and Contrast is then left unset.
@@ -101,7 +101,7 @@ namespace Ocr.NeuralNetwork
                 {
                     for( int x = startx ; x <= endx ; x++ )
                     {
-                        unpadded[ x + y * MnistSide ] = (byte)( ( unpadded[ x + y * MnistSide ] - max ) * 255 / diff );
+                        unpadded[ x + y * MnistSide ] = (byte)( ( unpadded[ x + y * MnistSide ] - darkest ) * 255 / diff );
                     }
                 }
 

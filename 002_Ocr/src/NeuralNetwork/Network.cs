@@ -141,20 +141,20 @@ namespace Ocr.NeuralNetwork
                     // The glyph is rotated by remapping indices. For 90 and 270 degrees the roles
                     // of width and height are swapped above.
                     case 270:
-                        x = i / 28;
-                        y = 28 - i % 28 - 1;
+                        x = i / InputImage.MnistSide;
+                        y = InputImage.MnistSide - i % InputImage.MnistSide - 1;
                         break;
                     case 180:
-                        x = 28 - i % 28 - 1;
-                        y = 28 - i / 28 - 1;
+                        x = InputImage.MnistSide - i % InputImage.MnistSide - 1;
+                        y = InputImage.MnistSide - i / InputImage.MnistSide - 1;
                         break;
                     case 90:
-                        x = 28 - i / 28 - 1;
-                        y = i % 28;
+                        x = InputImage.MnistSide - i / InputImage.MnistSide - 1;
+                        y = i % InputImage.MnistSide;
                         break;
                     default:
-                        x = i % 28;
-                        y = i / 28;
+                        x = i % InputImage.MnistSide;
+                        y = i / InputImage.MnistSide;
                         break;
                 }
 
