@@ -684,10 +684,10 @@ namespace Ocr
                     continue; // Connected at top surface.
                 }
                 var seam = new int[box.Height()];
-                bool exitsTop = false, exitsBottom = false;
+                bool exitsLeft = false, exitsRight = false;
                 // The walk runs downward first (type 1) and, only if that never leaves through the
-                // bottom or top, upward again (type -1) from the same start point.
-                for (int type = 1; type >= -1 && !(exitsBottom || exitsTop); type-=2)
+                // left or right side, upward again (type -1) from the same start point.
+                for (int type = 1; type >= -1 && !(exitsRight || exitsLeft); type-=2)
                 {
                     int sx = point.X;
                     int sy = point.Y;
@@ -757,16 +757,16 @@ namespace Ocr
                     // end past the top or bottom row are kept.
                     if (sx < box.Left)
                     {
-                        exitsTop = true;
+                        exitsLeft = true;
                     }
                     else if (sx > box.Right)
                     {
-                        exitsBottom = true;
+                        exitsRight = true;
                     }
                 }
                 // Rows the walk never visited keep their default 0, so a kept seam may hold 0 in
                 // some rows.
-                if (!exitsBottom && !exitsTop)
+                if (!exitsRight && !exitsLeft)
                 {
                     if (pi.Log != null)
                     {
