@@ -3413,22 +3413,22 @@ namespace Ocr
                     // lowest, the best and the highest of them are each tried once as a cut, with
                     // duplicates dropped.
                     var varValMapTop20 = varValMap.OrderByDescending(kvp => kvp.Value).Take(20).ToList();
-                    var kelly = varValMapTop20.OrderBy(kvp => kvp.Key).FirstOrDefault().Key;
-                    var otsu = varValMapTop20.OrderByDescending(kvp => kvp.Key).FirstOrDefault().Key;
+                    var lowestThreshold = varValMapTop20.OrderBy(kvp => kvp.Key).FirstOrDefault().Key;
+                    var highestThreshold = varValMapTop20.OrderByDescending(kvp => kvp.Key).FirstOrDefault().Key;
                     var optimal = varValMapTop20.OrderByDescending(kvp => kvp.Value).FirstOrDefault().Key;
 
-                    var dict = new List<byte>();
-                    dict.Add(kelly);
-                    if (!dict.Contains(optimal))
+                    var thresholds = new List<byte>();
+                    thresholds.Add(lowestThreshold);
+                    if (!thresholds.Contains(optimal))
                     {
-                        dict.Add(optimal);
+                        thresholds.Add(optimal);
                     }
-                    if (!dict.Contains(otsu))
+                    if (!thresholds.Contains(highestThreshold))
                     {
-                        dict.Add(otsu);
+                        thresholds.Add(highestThreshold);
                     }
 
-                    foreach (var thresh in dict)
+                    foreach (var thresh in thresholds)
                     {
                         var pointsConsider = new HashSet<Point>(rect.Where(p => (byte)(GetPixel(p.X, p.Y)) <= thresh));
                         var connected = new List<ConnectedComponentBox>();
