@@ -2396,13 +2396,13 @@ namespace Ocr
                             }
                             else if (afterCharacter != "")
                             {
-                                var probExpo = activeRecEngineTablePair.GetProbFor(")",
+                                var transProbNormal = activeRecEngineTablePair.GetProbFor(")",
                                                                                    NeighborTable.Context.Layout
                                                                                        .Unknown,
                                                                                    NeighborTable.Context.Spacing
                                                                                        .Unknown,
                                                                                    afterCharacter);
-                                var startExp = activeRecEngineTablePair.GetProbFor(")",
+                                var transProbExp = activeRecEngineTablePair.GetProbFor(")",
                                     NeighborTable.Context.Layout.Unknown,
                                                                                    NeighborTable.Context.Spacing
                                                                                        .Unknown, "startExp") *
@@ -2411,7 +2411,7 @@ namespace Ocr
                                                                                        .Unknown,
                                                                                    NeighborTable.Context.Spacing
                                                                                        .Unknown, afterCharacter);
-                                if (Math.Max(startExp, probExpo) < .01)
+                                if (Math.Max(transProbExp, transProbNormal) < .01)
                                 {
                                     isProblemLabel = true;
                                 }
