@@ -2323,8 +2323,8 @@ namespace Ocr
             var isCommaProblemLabel = false;
             var commaIndex = -1;
 
-            var seenAltThree = false;
-            var forwardHook = -1;
+            var seenOpenParen = false;
+            var openParenIndex = -1;
             // Looks for a problem label such as a number followed by "." or ")" within the first
             // five boxes, and removes the boxes before the label along with it.
             while (i <= 4 && i < boxList.Count() - 1 && (isProblemLabel == false))
@@ -2364,14 +2364,14 @@ namespace Ocr
                 // away.
                 if (boxList[i].ProbabilityDictionary.TryGetValue(")", out val) && val > .75)
                 {
-                    if (!seenAltThree)
+                    if (!seenOpenParen)
                     {
                         isProblemLabel = true;
                     }
-                    else if (forwardHook == 0)
+                    else if (openParenIndex == 0)
                     {
-                        var activeRecEngineTablePair = GetNeighborTable();
-                        if (activeRecEngineTablePair != null)
+                        var neighborTable = GetNeighborTable();
+                        if (neighborTable != null)
                         {
                             var afterCharacter = boxList[i + 1].BestString;
 
@@ -2396,17 +2396,17 @@ namespace Ocr
                             }
                             else if (afterCharacter != "")
                             {
-                                var transProbNormal = activeRecEngineTablePair.GetProbFor(")",
+                                var transProbNormal = neighborTable.GetProbFor(")",
                                                                                    NeighborTable.Context.Layout
                                                                                        .Unknown,
                                                                                    NeighborTable.Context.Spacing
                                                                                        .Unknown,
                                                                                    afterCharacter);
-                                var transProbExp = activeRecEngineTablePair.GetProbFor(")",
+                                var transProbExp = neighborTable.GetProbFor(")",
                                     NeighborTable.Context.Layout.Unknown,
                                                                                    NeighborTable.Context.Spacing
                                                                                        .Unknown, "startExp") *
-                                               activeRecEngineTablePair.GetProbFor("startExp",
+                                               neighborTable.GetProbFor("startExp",
                                                                                    NeighborTable.Context.Layout
                                                                                        .Unknown,
                                                                                    NeighborTable.Context.Spacing
@@ -2427,10 +2427,10 @@ namespace Ocr
                     }
                 }
 
-                if (!seenAltThree && boxList[i].ProbabilityDictionary.TryGetValue("(", out val) && val > .75)
+                if (!seenOpenParen && boxList[i].ProbabilityDictionary.TryGetValue("(", out val) && val > .75)
                 {
-                    seenAltThree = true;
-                    forwardHook = i;
+                    seenOpenParen = true;
+                    openParenIndex = i;
                 }
                 i++;
             }
