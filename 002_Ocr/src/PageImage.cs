@@ -577,8 +577,8 @@ namespace Ocr
 
             // Determine the characters that best fit the expression graph. This might be only a subset of all the characters of the expression,
             // but all of the ones that are part of viterbi output will be reformed into boxes accordingly.
-            bool accepted;
-            var answer = re.FindBestCharsConsideringContext(expGraph, this, true, true, out accepted);
+            bool hadProblemLabel;
+            var answer = re.FindBestCharsConsideringContext(expGraph, this, true, true, out hadProblemLabel);
             if (CorrectLabeledAnswer != null)
             {
                 // Check if the correct answer is actually in the grpah
@@ -622,8 +622,8 @@ namespace Ocr
             var origGraph = originalExpression.CreateFullGraph(RecEngine, this);
 
             // Determine viterbi-candidate for this expression graph
-            bool accepted;
-            var bestChars = RecEngine.FindBestCharsConsideringContext(origGraph, this, true, false, out accepted);
+            bool hadProblemLabel;
+            var bestChars = RecEngine.FindBestCharsConsideringContext(origGraph, this, true, false, out hadProblemLabel);
 
 
             // Check if we think this expression is a linear equation system.
@@ -648,7 +648,7 @@ namespace Ocr
             var equations = new List<Tuple<ExpressionBox, Node>>();
             equations.Add(Tuple.Create(originalExpression, origGraph));
             var numExtraEqs = 0;
-            while (!accepted)
+            while (!hadProblemLabel)
             {
                 var eqBox = bestChars.First(x => x.GetLabel() == "=") as Box;
                 if (eqBox == null) break;
@@ -669,7 +669,7 @@ namespace Ocr
                     var newExpression = guardedExprsn.GetExpressionBox();
                     ProcessExpression(newExpression, RecEngine);
                     var newGraph = newExpression.CreateFullGraph(RecEngine, this);
-                    var newBestChars = RecEngine.FindBestCharsConsideringContext(newGraph, this, true, false, out accepted);
+                    var newBestChars = RecEngine.FindBestCharsConsideringContext(newGraph, this, true, false, out hadProblemLabel);
                     if (isLinearSystem
                         && _linearEquationMachine.IsAccepted(newBestChars.Select(nfi => nfi.GetLabel())))
                     {
@@ -708,8 +708,8 @@ namespace Ocr
                     var newExpression = guardedExprsn.GetExpressionBox();
                     ProcessExpression(newExpression, RecEngine);
                     var newGraph = newExpression.CreateFullGraph(RecEngine, this);
-                    var newBestChars = RecEngine.FindBestCharsConsideringContext(newGraph, this, true, false, out accepted);
-                    if (!accepted && _linearEquationMachine.IsAccepted(newBestChars.Select(nfi => nfi.GetLabel())))
+                    var newBestChars = RecEngine.FindBestCharsConsideringContext(newGraph, this, true, false, out hadProblemLabel);
+                    if (!hadProblemLabel && _linearEquationMachine.IsAccepted(newBestChars.Select(nfi => nfi.GetLabel())))
                     {
                         // Add equation into the back of our collection
                         equations.Add(Tuple.Create(newExpression, newGraph));
