@@ -3518,7 +3518,7 @@ namespace Ocr
         /// </summary>
         private List<ConnectedComponentBox> GetBoxesAndScore(IEnumerable<ConnectedComponentBox> boxes, out double score)
         {
-            var exponentVals = new ExpressionBox();
+            var nonRadicalBoxes = new ExpressionBox();
             var radicalMaybes = new List<ConnectedComponentBox>();
             foreach (var box in boxes)
             {
@@ -3529,13 +3529,13 @@ namespace Ocr
                 }
                 else
                 {
-                    exponentVals.Add(box);
+                    nonRadicalBoxes.Add(box);
                 }
             }
 
             // Radical candidates are appended after the other boxes, so they come last in both
             // scoring and the returned order.
-            var fullBoxList = exponentVals.GetBoxList();
+            var fullBoxList = nonRadicalBoxes.GetBoxList();
             fullBoxList.AddRange(radicalMaybes);
 
             score = 1.0;
@@ -3850,7 +3850,7 @@ namespace Ocr
                         .First();
                 var baselineHeight = ccBox.FindBaseline(kvp.Key);
                 var caplineHeight = ccBox.FindCapLine(kvp.Key);
-                var charWidth = (baselineHeight - caplineHeight);
+                var capHeight = (baselineHeight - caplineHeight);
 
                 // .9 likelihood and not a symbol without a reliable baseline/cap line.
                 if (kvp.Value > .9
@@ -3865,7 +3865,7 @@ namespace Ocr
                     && !kvp.Key.Equals("=")
                     )
                 {
-                    Heights.Add(charWidth);
+                    Heights.Add(capHeight);
                     Heights.Sort();
                     // Take the median.
                     CharScale = Heights.Skip(Heights.Count / 2).First();
