@@ -912,8 +912,8 @@ namespace Ocr
 
             boxTops.Sort();
             boxBottoms.Sort();
-            var modeTop = boxTops[(boxTops.Count - 1) / 2];
-            var modeBottom = boxBottoms[boxBottoms.Count / 2];
+            var medianTop = boxTops[(boxTops.Count - 1) / 2];
+            var medianBottom = boxBottoms[boxBottoms.Count / 2];
 
             var neighborMaxMap = 0;
 
@@ -1040,7 +1040,7 @@ namespace Ocr
                 var bandYs = new int[numRows - 1];
                 for (int i = 0; i < bandYs.Length; i++)
                 {
-                    bandYs[i] = modeTop + (int)((1.0 * (i + 1) / numRows) * (modeBottom - modeTop)) - bandY1;
+                    bandYs[i] = medianTop + (int)((1.0 * (i + 1) / numRows) * (medianBottom - medianTop)) - bandY1;
                 }
                 var score = 0L;
                 var thisBestScoreRows = new List<Gap[]>();
@@ -1520,11 +1520,11 @@ namespace Ocr
                             KeyValuePair<string, double> bestMatch = newBox.ProbabilityDictionary.OrderByDescending(x => x.Value).First();
                             logEntry.Info.Add("Result:" + bestMatch.Key + ":" + bestMatch.Value);
                             // Log starting character
-                            foreach (var nonBox in boxList.Skip(i).Take(3))
+                            foreach (var box in boxList.Skip(i).Take(3))
                             {
-                                logEntry.Drawables.Add(new BoxDrawable(nonBox, LineDrawable.ColorType.Green));
+                                logEntry.Drawables.Add(new BoxDrawable(box, LineDrawable.ColorType.Green));
                                 // Log NEW characters
-                                bestMatch = nonBox.ProbabilityDictionary.OrderByDescending(x => x.Value).First();
+                                bestMatch = box.ProbabilityDictionary.OrderByDescending(x => x.Value).First();
                                 logEntry.Info.Add(bestMatch.Key + ":" + bestMatch.Value);
                             }
                             logEntry.Drawables.Add(new BoxDrawable(newBox, LineDrawable.ColorType.Red));
