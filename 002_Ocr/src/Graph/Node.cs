@@ -908,8 +908,7 @@ namespace Ocr.Graph
                             {
                                 // The head has no predecessor, so its score is the emission log
                                 // alone.
-                                var emissionProb = emissionProbLog;
-                                edge.DstNode.UpdateTrellisEntry(nextState, label, emissionProb, null, "", edge, stringList);
+                                edge.DstNode.UpdateTrellisEntry(nextState, label, emissionProbLog, null, "", edge, stringList);
                             }
                         }
                     }
@@ -946,9 +945,9 @@ namespace Ocr.Graph
             /// </summary>
             public void AppendStrings(List<string> stringList)
             {
-                List<string> pastTwo = StringList.ToList();
-                pastTwo.Reverse();
-                stringList.AddRange(pastTwo);
+                List<string> reversedStrings = StringList.ToList();
+                reversedStrings.Reverse();
+                stringList.AddRange(reversedStrings);
             }
 
             // These are for debugging.
