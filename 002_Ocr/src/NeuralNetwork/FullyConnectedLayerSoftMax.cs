@@ -19,18 +19,18 @@ namespace Ocr.NeuralNetwork
             // The maximum is subtracted before Exp so that large scores cannot overflow; the
             // result is still a normal softmax.
             var nMax = Nodes.Max();
-            double factObjSum = 0;
+            double expSum = 0;
 
             foreach( double score in Nodes )
             {
-                factObjSum += Math.Exp( score - nMax );
+                expSum += Math.Exp( score - nMax );
             }
 
-            var logFacObjSum = nMax + Math.Log( factObjSum );
+            var logSumExp = nMax + Math.Log( expSum );
 
             for( int id = 0 ; id < Nodes.Count() ; id++ )
             {
-                Nodes[ id ] = Math.Exp( Nodes[ id ] - logFacObjSum );
+                Nodes[ id ] = Math.Exp( Nodes[ id ] - logSumExp );
             }
         }
     }
