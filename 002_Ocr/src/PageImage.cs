@@ -274,7 +274,7 @@ namespace Ocr
             // data is block-averaged with blocks of 2, 4, 8, then 16, at most four times. The
             // array and its dimensions stay the same size.
             int resizesDone = 0;
-            NoiseLevel = ComputeNosie();
+            NoiseLevel = ComputeNoise();
             double noiseLevel = NoiseLevel;
             bool doOnce = true;
             while (noiseLevel > 100 && resizesDone < 4 && Math.Min(Width,Height) > 150)
@@ -290,7 +290,7 @@ namespace Ocr
                     Log.Log("Resizing");
                     Log.ChangeDataArr(CopyRotatedData(), Width, Height);
                 }
-                noiseLevel = ComputeNosie();
+                noiseLevel = ComputeNoise();
                 resizesDone++;
             }
 
@@ -359,7 +359,7 @@ namespace Ocr
         /// around the image center, and the lower quartile of those variances is returned.
         /// </summary>
         /// <returns></returns>
-        private double ComputeNosie()
+        private double ComputeNoise()
         {
             var list = new List<int>();
             // Windows are a 20th of a central square whose side is a quarter of the shorter side,
