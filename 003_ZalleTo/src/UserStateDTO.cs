@@ -92,7 +92,7 @@ namespace ZalleTo
                 var rc = new ApiClient(ApiClient.Service.ApiUser, ApiClient.Endpoint.RefreshUserState, requestData, false);
                 string jsonResult = rc.Invoke(true, 0);
                 var response = Newtonsoft.Json.JsonConvert.DeserializeObject<UserStateResponse>(jsonResult);
-                if (response.status == ResponseStatuses.Unauthorized && response.messageId == 110)
+                if (response.status == ResponseStatuses.Unauthorized && response.messageId == (int)MessageId.ErrorUserSessionExpired)
                 {
                     Globals.LogMessage("[SYVILIN]","Error case hit");
                     // User was unauthorized. Delete localstorage
