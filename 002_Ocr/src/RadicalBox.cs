@@ -51,15 +51,15 @@ namespace Ocr {
         }
 
         public override IEnumerable<INeighborFormatItem> EnumerateNeighborFormat() {
-            yield return new Marker("startRad", Left, this);
+            yield return new Marker(Marker.StartRadical, Left, this);
             foreach (INeighborFormatItem iter in Index.EnumerateNeighborFormat())
                 yield return iter;
             // The separator is tied to the radical sign and has no position, unlike the start and
             // end markers.
-            yield return new Marker("delimRad", null, _radical);
+            yield return new Marker(Marker.DelimRadical, null, _radical);
             foreach (INeighborFormatItem iter in Radicand.EnumerateNeighborFormat())
                 yield return iter;
-            yield return new Marker("endRad", Right, this);
+            yield return new Marker(Marker.EndRadical, Right, this);
         }
     }
 

@@ -42,7 +42,7 @@ namespace Ocr
         public override IEnumerator<ConnectedComponentBox> GetEnumerator()
         {
             // Flattens each letter's connected components into one sequence, in letter order.
-            return Letters.SelectMany( box => box as IEnumerable<ConnectedComponentBox> ).GetEnumerator();
+            return Letters.SelectMany( box => box ).GetEnumerator();
         }
 
         public override IEnumerable<INeighborFormatItem> EnumerateNeighborFormat()
@@ -58,7 +58,7 @@ namespace Ocr
             }
             else
             {
-                yield return new Marker( "word", Left + ( Right - Left ) / 2, this );
+                yield return new Marker( Marker.Word, Left + ( Right - Left ) / 2, this );
             }
         }
 
@@ -84,7 +84,7 @@ namespace Ocr
             // The letters are lower-cased before lookup, so "Sin" matches "sin".
             var str = string.Join( "", Letters.Select( x => x.BestString ) ).ToLower();
 
-            if( Letters.Length < 3 )
+            if( Letters.Length < MinLettersForWord )
             {
                 if( wordWhitelist.Contains( str ) )
                 {
