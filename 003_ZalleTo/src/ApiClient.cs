@@ -316,7 +316,7 @@ namespace ZalleTo
                 // that address.
                 if ((DevIP != LocalIp.None))
                 {
-                    httpHandler.Proxy = new WebProxy(new Uri(DevIP + ":8888"));
+                    httpHandler.Proxy = new WebProxy(new Uri(DevIP + ":" + API.ProxyPort));
                     httpHandler.UseProxy = true;
 
                 }

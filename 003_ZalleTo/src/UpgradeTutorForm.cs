@@ -252,7 +252,7 @@ namespace ZalleTo
 			switch (API.Host) {
 			case HostType.Local:
 				// The local host is used without a scheme, with port 3000 added.
-				return API.DevIp + ":3000";
+				return API.DevIp + ":" + API.ViewportPort;
 			case HostType.Test3:
 				return ApiClient.HostTest.Default.Web;
 			case HostType.QATest1:
