@@ -1324,7 +1324,6 @@ namespace Ocr
                     && firstNode.Count() == 1
                     && ((firstNode.ProbabilityDictionary.TryGetValue("[", out double prob1) && prob1 > .5) || (firstNode.ProbabilityDictionary.TryGetValue("|", out double prob2) && prob2 > .5)))
                 {
-                    var firstVpar = firstNode;
                     for (int j = i + 1; j < boxList.Count; j++)
                     {
                         var lastNode = boxList[j];
@@ -1333,12 +1332,11 @@ namespace Ocr
                             && lastNode.Count() == 1
                             && ((lastNode.ProbabilityDictionary.TryGetValue("]", out double prob3) && prob3 > .5) || (lastNode.ProbabilityDictionary.TryGetValue("|", out double prob4) && prob4 > .5)))
                         {
-                            var lastVpar = lastNode;
                             if (Log != null)
                             {
                                 Log.Log("ProcessMatrices",
-                                        new BoxDrawable(firstVpar, LineDrawable.ColorType.Green),
-                                        new BoxDrawable(lastVpar, LineDrawable.ColorType.Green));
+                                        new BoxDrawable(firstNode, LineDrawable.ColorType.Green),
+                                        new BoxDrawable(lastNode, LineDrawable.ColorType.Green));
                             }
 
                             var rest = boxList.GetRange(i + 1, j - i - 1);
@@ -1351,12 +1349,12 @@ namespace Ocr
                                 if (matrixOfCharBoxes != null && matrixOfCharBoxes.First().Count != 1)
                                 {
                                     var vpar1 = new CharacterBox();
-                                    foreach (var cc in firstVpar)
+                                    foreach (var cc in firstNode)
                                     {
                                         vpar1.Add(cc);
                                     }
                                     var vpar2 = new CharacterBox();
-                                    foreach (var cc in lastVpar)
+                                    foreach (var cc in lastNode)
                                     {
                                         vpar2.Add(cc);
                                     }
@@ -2714,10 +2712,9 @@ namespace Ocr
             var sumAndCount = SumAndCount(xp, yp);
             var sum = sumAndCount.Item1;
             var count = sumAndCount.Item2;
-            var darkness = level;
             // A pixel is foreground when it is darker than the level times the mean of its window.
             // At the low level of 0.85 with a window mean of 200, pixels below 170 pass.
-            return GetPixel(xp, yp) * count < sum * darkness;
+            return GetPixel(xp, yp) * count < sum * level;
         }
 
         public Tuple<uint, int> SumAndCount(int top, int left, int bot, int right)

@@ -271,9 +271,8 @@ namespace ZalleTo
             topStack.Children.Add(upgradeButton);
             topStack.Children.Add(grid2);
 
-            var mainStack = topStack;
             // The ScrollView lets the whole stack scroll on screens shorter than its content.
-            Content = new ScrollView { BackgroundColor = Color.White, Content = mainStack };
+            Content = new ScrollView { BackgroundColor = Color.White, Content = topStack };
         }
     }
 }
