@@ -56,7 +56,7 @@ namespace Syvilin
 					this.Y += gr.MeasureString(getArray[0], Font).Height * System.Convert.ToSingle(0.9 * ScaleFactor);
 					float topX = this.X;
 					//default values
-					float rightSideX = this.X + (float)Font.Size * 25 * ScaleFactor;
+					float rightSideX = this.X + Font.Size * 25 * ScaleFactor;
 					string passString = "";
 					float theta1 = -1;
 					
@@ -69,7 +69,7 @@ namespace Syvilin
 						if (this.FIsNumeric(passString))
 						{
 							//top angle: change only topX
-							topX = this.X + (float)Font.Size * 25 * ScaleFactor * (90 - float.Parse(passString)) / 45;
+							topX = this.X + Font.Size * 25 * ScaleFactor * (90 - float.Parse(passString)) / 45;
 							theta1 = float.Parse(passString);
 						}
 						
@@ -80,7 +80,7 @@ namespace Syvilin
 						if (this.FIsNumeric(passString))
 						{
 							//right angle: change only rightSideX
-							rightSideX = this.X + (float)Font.Size * 25 * ScaleFactor + (float)Font.Size * 25 * ScaleFactor * (float.Parse(passString) - 45) / 45;
+							rightSideX = this.X + Font.Size * 25 * ScaleFactor + Font.Size * 25 * ScaleFactor * (float.Parse(passString) - 45) / 45;
 						}
 						
 					}
@@ -99,7 +99,7 @@ namespace Syvilin
 							{
 								//third angle: change only rightSideX
 								float whichAngle = 180 - (float.Parse(passString) + theta1);
-								rightSideX = this.X + (float)Font.Size * 25 * ScaleFactor + (float)Font.Size * 25 * ScaleFactor * (whichAngle - 45) / 45;
+								rightSideX = this.X + Font.Size * 25 * ScaleFactor + Font.Size * 25 * ScaleFactor * (whichAngle - 45) / 45;
 							}
 						}
 						else if (theta1 == -1)
@@ -109,7 +109,7 @@ namespace Syvilin
 							{
 								//height angle: change only topX
 								float whichAngle = 180 - (float.Parse(passString) + float.Parse(getArray[1].Replace("<P>|<p>", "").Replace("<P>W|<p>", "")));
-								topX = this.X + (float)Font.Size * 25 * ScaleFactor * (90 - whichAngle) / 45;
+								topX = this.X + Font.Size * 25 * ScaleFactor * (90 - whichAngle) / 45;
 							}
 						}
 					}

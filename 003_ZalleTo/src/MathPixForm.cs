@@ -219,12 +219,12 @@ namespace ZalleTo
 			string json = Newtonsoft.Json.JsonConvert.SerializeObject (payload);
 			byte[] payloadData = System.Text.Encoding.UTF8.GetBytes (json);
 
-			var stream = await request.GetRequestStreamAsync () as Stream;
+			var stream = await request.GetRequestStreamAsync ();
 			stream.Write (payloadData, 0, payloadData.Length);
 			stream.Dispose ();
 
-			var response = await request.GetResponseAsync () as WebResponse;
-			stream = response.GetResponseStream () as Stream;
+			var response = await request.GetResponseAsync ();
+			stream = response.GetResponseStream ();
 			string content;
 			using (var reader = new StreamReader( stream, Encoding.UTF8 ))
 			{

@@ -182,7 +182,7 @@ namespace Ocr.RegEx
             {
                 return GetOutTransitions(nfastate.First(), token);
             }
-            return ((NfaState)state).Aggregate(new NfaState(),
+            return nfastate.Aggregate(new NfaState(),
                 (acc, curState) =>
                 {
                     acc.UnionWith(GetOutTransitions(curState, token));
