@@ -1,7 +1,7 @@
 // Stand-in of the product's backend (token, api, apiuser, solver, topics, data and log services)
 // and of the web pages the app posts to (chat, graph subject, steps, graph, definition), on the
 // loopback ports that ApiClient's HostLocal names. It also stands in for the Facebook Graph profile
-// call, for MathPix's v3/latex (the picture read with 002_Ocr) and for Firebase Dynamic Links' shortLinks. Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
+// call, for MathPix's v3/latex (the picture read with Ocr) and for Firebase Dynamic Links' shortLinks. Storage: Store.cs (SQLite); content: data/content.json (examples, topics), data/glossary.json.
 using System;
 using System.Collections.Generic;
 using System.IO;

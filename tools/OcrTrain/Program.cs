@@ -10,8 +10,8 @@ using SkiaSharp;
 namespace OcrTrain
 {
     /// <summary>
-    /// Makes 002_Ocr's network weights from glyphs drawn here:
-    ///   dotnet run --project tools/OcrTrain -c Release -- 002_Ocr/Properties
+    /// Makes Ocr's network weights from glyphs drawn here:
+    ///   dotnet run --project tools/OcrTrain -c Release -- Ocr/Properties
     /// writes weights.bin (the char net) and FullyConnected_Exponent.bin (the exponent net) in the
     /// 9-byte records Network.LoadWeights reads, in about two minutes. The fixed seed gives the same
     /// files each run.
@@ -23,10 +23,10 @@ namespace OcrTrain
 
         public static int Main(string[] args)
         {
-            var outDir = args.Length > 0 ? args[0] : "002_Ocr/Properties";
+            var outDir = args.Length > 0 ? args[0] : "Ocr/Properties";
             if (!Directory.Exists(outDir))
             {
-                Console.Error.WriteLine("usage: OcrTrain OUTPUT_DIRECTORY (002_Ocr/Properties)");
+                Console.Error.WriteLine("usage: OcrTrain OUTPUT_DIRECTORY (Ocr/Properties)");
                 return 2;
             }
             var faces = Glyphs.Faces();

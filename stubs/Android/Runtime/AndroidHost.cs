@@ -39,9 +39,9 @@ namespace Android.Runtime
         static byte[] cameraFrame;
         static readonly Dictionary<string, bool> refused = new Dictionary<string, bool>();
 
-        /// <summary>The folder that holds 004_ZalleToDroid (ZALLETO_ROOT, else found by walking up from the current folder).</summary>
+        /// <summary>The folder that holds ZalleTo.Droid (ZALLETO_ROOT, else found by walking up from the current folder).</summary>
         public static string Root { get; private set; }
-        public static string AppFolder { get { return Path.Combine(Root, "004_ZalleToDroid"); } }
+        public static string AppFolder { get { return Path.Combine(Root, "ZalleTo.Droid"); } }
         public static Assembly AppAssembly { get; private set; }
         public static Application Application { get; private set; }
         public static Resources Resources { get; private set; }
@@ -145,8 +145,8 @@ namespace Android.Runtime
         static string FindRoot()
         {
             for (var dir = new DirectoryInfo(Directory.GetCurrentDirectory()); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "004_ZalleToDroid"))) return dir.FullName;
-            throw new DirectoryNotFoundException("no folder holding 004_ZalleToDroid above " + Directory.GetCurrentDirectory() + "; set ZALLETO_ROOT");
+                if (Directory.Exists(Path.Combine(dir.FullName, "ZalleTo.Droid"))) return dir.FullName;
+            throw new DirectoryNotFoundException("no folder holding ZalleTo.Droid above " + Directory.GetCurrentDirectory() + "; set ZALLETO_ROOT");
         }
 
         static T Create<T>(Type type)
