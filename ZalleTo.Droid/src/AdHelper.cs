@@ -77,7 +77,7 @@ namespace ZalleTo.Droid
             RewardedAd = new RewardedAd(activity, id);
             AdIsOld = false;
             Error = false;
-            RewardedAd.LoadAd(new AdRequest.Builder().Build(), new SyvilinRewadedAdLoadCallback());
+            RewardedAd.LoadAd(new AdRequest.Builder().Build(), new SyvilinRewardedAdLoadCallback());
         }
 
         public static void ShowForSteps(Activity activity)
@@ -162,7 +162,7 @@ namespace ZalleTo.Droid
         }
     }
 
-    public class SyvilinRewadedAdLoadCallback : RewardedAdLoadCallback
+    public class SyvilinRewardedAdLoadCallback : RewardedAdLoadCallback
     {
         public override void OnRewardedAdFailedToLoad(int p0)
         {
