@@ -23,7 +23,6 @@ namespace ZalleTo.Droid
         public const int ActivityId = 54;
 
         MathPixForm xForm;
-        EventHandler<RaiseThrowableEventArgs> unhandledExceptionHandler;
         protected bool InPreTutorSession;
         protected bool InTutorSession;
         protected override void OnCreate(Bundle bundle)
@@ -37,10 +36,7 @@ namespace ZalleTo.Droid
             InTutorSession = (Intent.Extras.GetString("InTutorSession") ?? "").Equals("True");
             // Marks every unhandled Android exception as handled for the whole process while this
             // screen exists; the handler is removed on destroy.
-            unhandledExceptionHandler = (sender, raiseThrowableEventArgs) => {
-                raiseThrowableEventArgs.Handled = true;
-            };
-            AndroidEnvironment.UnhandledExceptionRaiser += unhandledExceptionHandler;
+            AndroidEnvironment.UnhandledExceptionRaiser += HandleError;
 
             SetContentView(Resource.Layout.MathPix);
 
@@ -91,8 +87,13 @@ namespace ZalleTo.Droid
 
         protected override void OnDestroy()
         {
-            AndroidEnvironment.UnhandledExceptionRaiser -= unhandledExceptionHandler;
+            AndroidEnvironment.UnhandledExceptionRaiser -= HandleError;
             base.OnDestroy();
+        }
+
+        private void HandleError(object sender, RaiseThrowableEventArgs e)
+        {
+            e.Handled = true;
         }
     }
 }
