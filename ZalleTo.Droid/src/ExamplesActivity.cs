@@ -90,8 +90,8 @@ namespace ZalleTo.Droid
         protected void LoadExamples()
         {
             // The network call runs on a background thread; results are shown on the UI thread.
+            ShowLoading();
             Task.Run(() => {
-                RunOnUiThread(() => ShowLoading());
 
                 APIResult req = GetExamples();
 
