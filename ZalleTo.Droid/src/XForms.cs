@@ -34,7 +34,7 @@ namespace ZalleTo.Droid {
 
 			view.Layout(size);
 			// The layout bounds use the scaled width and height as the right and bottom edges.
-			viewGroup.Layout(0, 0, (int)(size.Width * density), (int)(size.Height * density));
+			viewGroup.Layout(0, 0, layoutParams.Width, layoutParams.Height);
 
 			return viewGroup;
 		}
