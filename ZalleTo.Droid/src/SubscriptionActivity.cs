@@ -159,7 +159,7 @@ namespace ZalleTo.Droid
             bool hasPasswordLogin = ((user.fbid == 0) && (string.IsNullOrEmpty(user.GoogleId)));
             xform.updatePasswordLabel.IsVisible = hasPasswordLogin;
             xform.updatePasswordButton.IsVisible = hasPasswordLogin;
-            xform.updateEmailButton.IsVisible = ((user.fbid == 0) && (string.IsNullOrEmpty(user.GoogleId)));
+            xform.updateEmailButton.IsVisible = hasPasswordLogin;
             // Shows the e-mail from the cached userState field, which is refreshed in OnResume.
             xform.emailLabel.Text = userState.email;
         }
