@@ -31,13 +31,17 @@ namespace Android.Runtime
         /// <summary>Adds a command (e.g. a vendor stand-in's `ad`); it gets the words after the name.</summary>
         public static void Register(string name, Func<string[], string> handler) { extra[name] = handler; }
 
-        /// <summary>Runs one command line, lets the app settle (AndroidHost.RunUntilIdle) and gives the answer to print.</summary>
+        /// <summary>
+        /// Lets the app settle (AndroidHost.RunUntilIdle), so that work which came back while the host waited runs first,
+        /// runs one command line, settles again and gives the answer to print.
+        /// </summary>
         public static string Execute(string line)
         {
             var words = Split(line);
             if (words.Count == 0) return "";
             var name = words[0].ToLowerInvariant();
             var args = words.Skip(1).ToArray();
+            AndroidHost.RunUntilIdle();
             string answer;
             try { answer = Run(name, args, line); }
             catch (Exception e) { answer = "error: " + e.Message; }
