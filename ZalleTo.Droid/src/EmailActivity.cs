@@ -86,14 +86,15 @@ namespace ZalleTo.Droid
             ShowLoading();
 
             UserStateDTO state = UserStateDTO.getLocal();
-            // This call blocks the UI thread until the server responds; the loading indicator
-            // stays visible until it returns.
-            UserStateResponse response = API.updateEmailSettings(new updateEmailSettingsData()
+            // The call runs on a background thread and is awaited, so the UI thread stays free and
+            // the loading indicator stays visible until it returns.
+            string email = txtNewEmail.Text, password = txtCurPassword.Text;
+            UserStateResponse response = await System.Threading.Tasks.Task.Run(() => API.updateEmailSettings(new updateEmailSettingsData()
             {
                 userid = state.userId.ToString(),
-                email = txtNewEmail.Text,
-                password = txtCurPassword.Text
-            });
+                email = email,
+                password = password
+            }));
 
             HideLoading();
 

@@ -395,8 +395,8 @@ namespace ZalleTo
 
             }
 
-            // The timeout is stored as a request property only; the HttpClient's own Timeout is
-            // left unchanged.
+            // The timeout is stored as a request property and enforced by the send below; the
+            // HttpClient's own Timeout is left unchanged.
             request.Properties["RequestTimeout"] = timeout;
 
             // Unauthorized calls skip both the bearer token and the user "tok" header.
@@ -433,7 +433,7 @@ namespace ZalleTo
                 {
                     request.Content = PayloadStream;
                 }
-                var resp = Client.SendAsync(request);
+                var resp = Client.SendAsync(request, new System.Threading.CancellationTokenSource(timeout).Token);
 
                 // Blocks on .Result, so the calling thread waits for the response; failures
                 // surface wrapped in an AggregateException.

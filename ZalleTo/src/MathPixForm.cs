@@ -219,19 +219,29 @@ namespace ZalleTo
 			string json = Newtonsoft.Json.JsonConvert.SerializeObject (payload);
 			byte[] payloadData = System.Text.Encoding.UTF8.GetBytes (json);
 
-			var stream = await request.GetRequestStreamAsync ();
-			stream.Write (payloadData, 0, payloadData.Length);
-			stream.Dispose ();
-
-			var response = await request.GetResponseAsync ();
-			stream = response.GetResponseStream ();
-			string content;
-			using (var reader = new StreamReader( stream, Encoding.UTF8 ))
+			MathPixDataResponse responseObj;
+			// A failed request or an error status reads as no math found, so the spinner stops and
+			// the button answers again.
+			try
 			{
-				content = await reader.ReadToEndAsync ();
+				var stream = await request.GetRequestStreamAsync ();
+				stream.Write (payloadData, 0, payloadData.Length);
+				stream.Dispose ();
+
+				var response = await request.GetResponseAsync ();
+				stream = response.GetResponseStream ();
+				string content;
+				using (var reader = new StreamReader( stream, Encoding.UTF8 ))
+				{
+					content = await reader.ReadToEndAsync ();
+				}
+				stream.Dispose ();
+				responseObj = Newtonsoft.Json.JsonConvert.DeserializeObject <MathPixDataResponse>(content);
 			}
-			stream.Dispose ();
-			MathPixDataResponse responseObj = Newtonsoft.Json.JsonConvert.DeserializeObject <MathPixDataResponse>(content);
+			catch (WebException)
+			{
+				responseObj = new MathPixDataResponse ();
+			}
 
 			this.Uploading = false;
 			this.Airplane.IsVisible = true;

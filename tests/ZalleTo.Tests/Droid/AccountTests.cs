@@ -1,6 +1,7 @@
 extern alias backend;
 using System;
 using System.Text;
+using Android.Runtime;
 using Xunit;
 
 namespace ZalleTo.Tests.Droid
@@ -173,8 +174,14 @@ namespace ZalleTo.Tests.Droid
             Run("tap Update email");
             Run("type formEmailNewEmailText moved@example.com");
             Run("type formEmailCurPasswordText abc123x");
-            Run("tap formEmailBtnPay");
+            HostCommands.Tap("formEmailBtnPay");
+            AndroidHost.RunPending();
+            // The tap has returned while the update is under way: the screen shows its loading dialog.
             var screen = Screen();
+            Assert.StartsWith("activity EmailActivity", screen);
+            Assert.Contains("Loading, please wait", screen);
+            AndroidHost.RunUntilIdle();
+            screen = Screen();
             Assert.StartsWith("activity SubscriptionActivity", screen);
             Assert.Contains("snackbar: Your email was updated.", screen);
             Assert.Contains("forms Label \"moved@example.com\"", screen);

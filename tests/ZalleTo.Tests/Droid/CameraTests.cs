@@ -40,6 +40,11 @@ namespace ZalleTo.Tests.Droid
             Assert.Contains("toast: Could not find any math in the picture.", screen);
 
             Run("drag 972 900 780 1040");
+            // The upload refused with an error status: the error is shown and the button answers again.
+            System.Environment.SetEnvironmentVariable("ZALLETO_MATHPIX_URL", "http://localhost:50759/v3/refused");
+            Run("tap Submit your problem");
+            Assert.Contains("toast: Could not find any math in the picture.", Screen());
+            System.Environment.SetEnvironmentVariable("ZALLETO_MATHPIX_URL", "http://localhost:50759/v3/latex");
             Run("tap Submit your problem");
             screen = Screen();
             Assert.StartsWith("activity ProblemActivity", screen);
